@@ -1,0 +1,213 @@
+using System;
+using System.Linq;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Data;
+
+namespace Windows8Accelerator.Core.Xaml.Controls.Charts
+{
+    /// <summary>
+    /// The template has to provide a Canvas named "Canvas"; without it Update draws nothing.
+    /// </summary>
+    [TemplatePart(Name = "Canvas", Type = typeof(Canvas))]
+    public class SuperBarChart : Control
+    {
+        /// <summary>
+        /// This default DataSeries instance is shared by every chart that never sets Series.
+        /// </summary>
+        public static readonly DependencyProperty SeriesProperty =
+            DependencyProperty.Register("Series", typeof(DataSeries), typeof(SuperBarChart), new PropertyMetadata(new DataSeries(), SeriesPropertyChanged));
+
+        private Canvas Canvas;
+
+        public SuperBarChart()
+        {
+            DefaultStyleKey = typeof(SuperBarChart);
+        }
+
+        public DataSeries Series
+        {
+            get { return (DataSeries)GetValue(SeriesProperty); }
+            set { SetValue(SeriesProperty, value); }
+        }
+
+        private static void SeriesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            SuperBarChart source = (SuperBarChart)d;
+            source.Update();
+        }
+        
+        /// <summary>
+        /// Update can run before the template is applied, while Canvas is still null, so drawing is
+        /// redone here.
+        /// </summary>
+        protected override void OnApplyTemplate()
+        {
+            Canvas = GetTemplateChild("Canvas") as Canvas;
+            Update();
+        }
+
+        /// <summary>
+        /// Rebuilds every child of the canvas. Only the first series is drawn, but the ranges span
+        /// all series.
+        /// </summary>
+        public void Update()
+        {
+            double maxWidth = 300;
+            double maxHeight = 200;
+
+            if (Canvas != null)
+            {
+                // Clearing happens before the empty check, so an empty series leaves a blank
+                // canvas.
+                Canvas.Children.Clear();
+
+                if (Series == null || Series.Series == null || Series.Series.Count == 0) return;
+                
+                double minX = Series.GetMinX();
+                // Count of X slots, inclusive: X from 3 to 7 gives 5 slots, each 60 wide in 300.
+                double maxX = Series.GetMaxX() - minX + 1;
+                double dataXWidth = maxWidth / maxX;
+                double chartWidth = maxX * dataXWidth;
+
+                // The zero line is always kept inside the range, so bars grow from zero. Data from
+                // 20 to 80 gives a range of 0 to 80.
+                double minY = Math.Min(0, Series.GetMinY());
+                double maxY = Math.Max(0, Series.GetMaxY());
+                double dataYHeight = maxY - minY;
+                // When every Y is zero the range is 0 and this scale is infinite.
+                double dataYScale = maxHeight / dataYHeight;
+                double chartHeight = dataYHeight * dataYScale;
+
+                double xLabelsHeight = 50;
+                double yLabelsWidth = 80;
+
+                if (Series.Series.Count > 0)
+                {
+                    IDataSerie serie = Series.Series[0];
+                    DataTemplate dataItemTemplate = serie.GetItemTemplate();
+                    DataTemplate xLabelTemplate = serie.GetXLabelTemplate();
+                    DataTemplate yLabelTemplate = serie.GetYLabelTemplate();
+
+                    Canvas.Width = chartWidth + yLabelsWidth;
+                    Canvas.Height = chartHeight + xLabelsHeight;
+
+                    Func<double, string> yValueToString = serie.YValueToString ?? (d => d.ToString());
+
+                    // Picks the smallest power of ten, starting at 1e-7, that leaves fewer than 10
+                    // steps. A range of 80 gives a step of 10.
+                    double minYrange = dataYHeight / 10;
+                    for (double a = 0.0000001; a < 100000000; a *= 10)
+                    {
+                        if (dataYHeight / a < 10)
+                        {
+                            minYrange = a;
+                            break;
+                        }
+                    }
+                    if (minYrange == 0) minYrange = 1;
+
+                    double r = Math.Ceiling(maxY / minYrange);
+                    double b = Math.Floor(minY / minYrange);
+
+                    // Insists on at least 5 steps: 0 to 80 with step 10 gives r=8 and b=0, which
+                    // passes.
+                    while (r - b < 5)
+                    {
+                        minYrange = minYrange / 10;
+                        r = Math.Ceiling(maxY / minYrange);
+                        b = Math.Floor(minY / minYrange);
+                    }
+
+                    // Clamped so that Convert.ToInt32 on b cannot overflow.
+                    r = Math.Min(r, Int32.MaxValue);
+                    b = Math.Max(b, Int32.MinValue);
+
+                    // Canvas Y of the zero line: r steps down from the top. With r=8, step 10 and
+                    // scale 2.5, that is 200.
+                    double adjustedC = r * minYrange * dataYScale;
+                    // The height is widened to whole steps, so the axis can reach past the data.
+                    chartHeight = (r - b) * minYrange * dataYScale;
+                    Canvas.Height = chartHeight + xLabelsHeight;
+
+                    // One label per step boundary from b to r inclusive; with b=0 and r=8 that
+                    // gives nine labels.
+                    for (int t = Convert.ToInt32(b); t < r + 1; t++)
+                    {
+                        LabelDataItem label = new LabelDataItem
+                        {
+                            Margin = new Thickness(4, 0, 4, 0),
+                            Height = minYrange * dataYScale,
+                            Width = chartWidth + yLabelsWidth,
+                            X = 0,
+                            Y = adjustedC - (t * minYrange * dataYScale),
+                            Label = yValueToString(t * minYrange)
+                        };
+
+                        var yLabel = new ContentControl
+                        {
+                            ContentTemplate = yLabelTemplate,
+                            Content = label
+                        };
+                        yLabel.SetBinding(Canvas.LeftProperty, new Binding() { Source = label, Path = new PropertyPath("X") });
+                        yLabel.SetBinding(Canvas.TopProperty, new Binding() { Source = label, Path = new PropertyPath("Y") });
+
+                        Canvas.Children.Add(yLabel);
+                    }
+
+                    for (int i = 0; i < serie.GetCount(); i++)
+                    {
+                        double value = serie.GetYAsDouble(i);
+                        // Positive bars rise from the zero line, and negative bars start at it and
+                        // extend downward.
+                        double top = value >= 0 ? adjustedC - (value * dataYScale) : adjustedC;
+
+                        DataPointItem item = new DataPointItem()
+                        {
+                            Margin = new Thickness(8, 0, 8, 0),
+                            Height = Math.Abs(serie.GetYAsDouble(i)) * dataYScale,
+                            Width = dataXWidth,
+                            X = ((serie.GetXAsDouble(i) - minX) * dataXWidth) + yLabelsWidth,
+                            XLabel = serie.GetXLabel(i),
+                            XValue = serie.GetX(i).ToString(),
+                            Y = top,
+                            YLabel = serie.GetYLabel(i),
+                            YValue = yValueToString(serie.GetYAsDouble(i)),
+                            YValueVerticalAlignment = value >= 0 ? VerticalAlignment.Top : VerticalAlignment.Bottom
+                        };
+
+                        var pointItem = new ContentControl
+                        {
+                            ContentTemplate = dataItemTemplate,
+                            Content = item
+                        };
+                        pointItem.SetBinding(Canvas.LeftProperty, new Binding() { Source = item, Path = new PropertyPath("X") });
+                        pointItem.SetBinding(Canvas.TopProperty, new Binding() { Source = item, Path = new PropertyPath("Y") });
+
+                        Canvas.Children.Add(pointItem);
+
+                        LabelDataItem label = new LabelDataItem
+                        {
+                            Margin = new Thickness(4, 0, 4, 0),
+                            Height = xLabelsHeight,
+                            Width = dataXWidth,
+                            X = ((serie.GetXAsDouble(i) - minX) * dataXWidth) + yLabelsWidth,
+                            Y = Canvas.Height - xLabelsHeight,
+                            Label = serie.GetXLabel(i)
+                        };
+
+                        var xLabel = new ContentControl
+                        {
+                            ContentTemplate = xLabelTemplate,
+                            Content = label
+                        };
+                        xLabel.SetBinding(Canvas.LeftProperty, new Binding() { Source = label, Path = new PropertyPath("X") });
+                        xLabel.SetBinding(Canvas.TopProperty, new Binding() { Source = label, Path = new PropertyPath("Y") });
+
+                        Canvas.Children.Add(xLabel);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using Windows.UI;
+using Windows.UI.Xaml.Data;
+using Windows.UI.Xaml.Media;
+using Windows8Accelerator.Core.Xaml.Helpers;
+
+namespace Windows8Accelerator.Core.Xaml.Converters
+{
+	public class ColorToSolidColorBrushConverter : IValueConverter
+	{
+		#region Public members
+
+		public object Convert(object value, Type targetType, object parameter, string language)
+		{
+			// A string is turned into a colour first; if that gives null, the fallback below is
+			// used.
+			if (value is string)
+				value = ColorHelperEx.StringToColor((string)value);
+
+			// Fallback order: the parameter as a colour string, then as a Color, then black.
+			if (value == null)
+			{
+				if (parameter is string)
+					value = ColorHelperEx.StringToColor((string)parameter);
+				else if (parameter is Color)
+					value = (Color)parameter;
+				else
+					value = Colors.Black;
+			}
+
+			return new SolidColorBrush((Color)value);
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, string language)
+		{
+			throw new NotImplementedException();
+		}
+
+		#endregion Public members
+	}
+}
