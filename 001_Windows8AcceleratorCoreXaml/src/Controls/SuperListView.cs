@@ -36,6 +36,20 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public static readonly DependencyProperty ItemTemplateSelectorProperty = DependencyProperty.Register("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(SuperListView), new PropertyMetadata(null));
 
+        public SuperListView()
+        {
+            this.DefaultStyleKey = typeof(SuperListView);
+
+            // Created here, before any template or selection change, as the sync code needs it.
+            SelectedItems = new ObservableCollection<object>();
+            SelectedItems.CollectionChanged += SelectedItems_CollectionChanged;
+
+            SizeChanged += SuperListView_SizeChanged;
+            Loaded += SuperListView_Loaded;
+            Unloaded += SuperListView_Unloaded;
+
+            GroupHeaderCommand = new DelegateCommand(OnGroupHeaderCommand);
+        }
 
 
         /// <summary>

@@ -49,6 +49,21 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
 		#region Control constructor
 
+		public SuperRichTextBlock()
+		{
+			DefaultStyleKey = typeof(SuperRichTextBlock);
+
+			// Each control gets its own collection instead of the shared metadata default.
+			Blocks = new ObservableCollection<Block>();
+			Blocks.CollectionChanged += Blocks_CollectionChanged;
+
+			SizeChanged += SuperRichTextBlock_SizeChanged;
+
+			_RichTextBlockHtmlLoader = new RichTextBlockHtmlLoader();
+			_RichTextBlockHtmlLoader.ImageClick += _RichTextBlockHtmlLoader_ImageClick;
+			_RichTextBlockHtmlLoader.HyperlinkClick += _RichTextBlockHtmlLoader_HyperlinkClick;
+		}
+
 		/// <summary>
 		/// Keeps InternalColumnWidth following ActualWidth when ColumnWidth is negative; with a
 		/// non-negative ColumnWidth the value stays the same.

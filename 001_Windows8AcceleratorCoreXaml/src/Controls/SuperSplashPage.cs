@@ -17,6 +17,17 @@ namespace Windows8Accelerator.Core.Xaml.Controls
     }
     public class SuperSplashPage : Page
     {
+        public SuperSplashPage(SuperSplashPageViewModel viewModel)
+        {
+            _ViewModel = viewModel;
+
+            PageContent = new SuperSplashPageContent();
+            this.Content = PageContent;
+
+            Loaded += SuperSplashPage_Loaded;
+            Window.Current.SizeChanged += WindowSizeChanged;
+        }
+
         public SuperSplashPageViewModel ViewModel
         {
             get

@@ -4,7 +4,6 @@ using Windows8Accelerator.Core.Xaml.Caching;
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace Windows8Accelerator.Core.Xaml.Converters
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Windows.Storage;
-using Windows.Storage.Streams;
 using System.Linq;
 
 namespace Windows8Accelerator.Core.Xaml.Storage
@@ -51,9 +50,8 @@ namespace Windows8Accelerator.Core.Xaml.Storage
 
         public override async Task<FileInfo[]> GetFilesAsync(string directory, StorageLocation storageLocation)
         {
-            // The directory argument is not passed on, so only files directly in the base folder
-            // of the location are listed.
-            StorageFolder folder = await GetStorageFolder(null, storageLocation);
+            // GetStorageFolder walks only the directory part of a path, hence the trailing slash.
+            StorageFolder folder = await GetStorageFolder(directory + "/", storageLocation);
             var files = await folder.GetFilesAsync();
             return files.Select(f => new FileInfo { Path = f.Path, Name = f.Name, DateCreated = f.DateCreated })
                           .ToArray();

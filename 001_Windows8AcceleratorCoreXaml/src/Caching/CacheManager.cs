@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Windows8Accelerator.Core.Xaml.Storage;
@@ -52,7 +53,7 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 					// locally.
 					MemoryUriCache.Remove(file.Name);
 
-					await StorageHelperBase.Instance.DeleteFilesAsync(file.Path, StorageLocation.Path);
+					await StorageHelperBase.Instance.DeleteFilesAsync(file.Path, StorageLocation.External);
 				}
 			}
 		}
@@ -99,13 +100,20 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 
 			p =
 				p.Substring(Math.Max(p.Length - 100, 0))
-				+ p.GetHashCode().ToString();
+				+ p.Aggregate(0, (hash, c) => unchecked(hash * 31 + c)).ToString();
 
 			return p;
 		}
 
 		private static async Task RetrieveUriAsync(Uri uri, string cacheKey) {
-			cacheKey = FixCacheKey(cacheKey);
+			using (var client = new System.Net.Http.HttpClient()) {
+				var data = await client.GetByteArrayAsync(uri);
+
+				using (var stream = await StorageHelperBase.Instance.OpenFileWriteAsync(System.IO.Path.Combine(URI_CACHE_FOLDER, cacheKey), StorageLocation.Local, true)) {
+					stream.SetLength(0);
+					await stream.WriteAsync(data, 0, data.Length);
+				}
+			}
 
 			MemoryUriCache[cacheKey] = null;
 		}

@@ -1,0 +1,9 @@
+namespace Windows8Accelerator.Core.Xaml.Controls
+{
+    public enum SuperFlyoutCloseReason
+    {
+        BackButton,
+        LightDismissal,
+        Other,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Windows8Accelerator.Core.Xaml.Controls
+{
+    public enum SuperFlyoutPosition
+    {
+        Right,
+        Center,
+    }
+}

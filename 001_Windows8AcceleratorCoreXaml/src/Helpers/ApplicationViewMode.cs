@@ -1,0 +1,10 @@
+namespace Windows8Accelerator.Core.Xaml.Helpers
+{
+    public enum ApplicationViewMode
+    {
+        FilledView,
+        FullScreenView,
+        FullScreenPortraitView,
+        CompactView,
+    }
+}

@@ -1,0 +1,214 @@
+// Stand-in for the Windows Runtime (Windows.Foundation, Windows.UI, Windows.UI.Core, Windows.UI.ViewManagement):
+// the members the library calls, with the real names and signatures, doing plain work on .NET.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Windows.Foundation
+{
+    public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
+
+    public struct Point
+    {
+        public Point(double x, double y) { X = x; Y = y; }
+        public double X;
+        public double Y;
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height) { Width = width; Height = height; }
+        public double Width;
+        public double Height;
+        public override string ToString() { return Width + "," + Height; }
+    }
+
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
+        public double X;
+        public double Y;
+        public double Width;
+        public double Height;
+        public override string ToString() { return X + "," + Y + "," + Width + "," + Height; }
+    }
+}
+
+namespace Windows.Foundation.Collections
+{
+    public enum CollectionChange { Reset, ItemInserted, ItemRemoved, ItemChanged }
+
+    public interface IVectorChangedEventArgs
+    {
+        CollectionChange CollectionChange { get; }
+        uint Index { get; }
+    }
+
+    public delegate void VectorChangedEventHandler<T>(IObservableVector<T> sender, IVectorChangedEventArgs @event);
+
+    public interface IObservableVector<T> : IList<T>
+    {
+        event VectorChangedEventHandler<T> VectorChanged;
+    }
+}
+
+namespace Windows.UI
+{
+    public struct Color
+    {
+        public byte A;
+        public byte R;
+        public byte G;
+        public byte B;
+
+        public static Color FromArgb(byte a, byte r, byte g, byte b)
+        {
+            return new Color { A = a, R = r, G = g, B = b };
+        }
+
+        public override string ToString() { return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B); }
+    }
+
+    /// <summary>The named colours; their values are System.Drawing's known colours.</summary>
+    public static class Colors
+    {
+        static Color Named([CallerMemberName] string name = null)
+        {
+            var c = global::System.Drawing.Color.FromName(name);
+            return Color.FromArgb(c.A, c.R, c.G, c.B);
+        }
+
+        public static Color AliceBlue => Named(); public static Color AntiqueWhite => Named(); public static Color Aqua => Named();
+        public static Color Aquamarine => Named(); public static Color Azure => Named(); public static Color Beige => Named();
+        public static Color Bisque => Named(); public static Color Black => Named(); public static Color BlanchedAlmond => Named();
+        public static Color Blue => Named(); public static Color BlueViolet => Named(); public static Color Brown => Named();
+        public static Color BurlyWood => Named(); public static Color CadetBlue => Named(); public static Color Chartreuse => Named();
+        public static Color Chocolate => Named(); public static Color Coral => Named(); public static Color CornflowerBlue => Named();
+        public static Color Cornsilk => Named(); public static Color Crimson => Named(); public static Color Cyan => Named();
+        public static Color DarkBlue => Named(); public static Color DarkCyan => Named(); public static Color DarkGoldenrod => Named();
+        public static Color DarkGray => Named(); public static Color DarkGreen => Named(); public static Color DarkKhaki => Named();
+        public static Color DarkMagenta => Named(); public static Color DarkOliveGreen => Named(); public static Color DarkOrange => Named();
+        public static Color DarkOrchid => Named(); public static Color DarkRed => Named(); public static Color DarkSalmon => Named();
+        public static Color DarkSeaGreen => Named(); public static Color DarkSlateBlue => Named(); public static Color DarkSlateGray => Named();
+        public static Color DarkTurquoise => Named(); public static Color DarkViolet => Named(); public static Color DeepPink => Named();
+        public static Color DeepSkyBlue => Named(); public static Color DimGray => Named(); public static Color DodgerBlue => Named();
+        public static Color Firebrick => Named(); public static Color FloralWhite => Named(); public static Color ForestGreen => Named();
+        public static Color Fuchsia => Named(); public static Color Gainsboro => Named(); public static Color GhostWhite => Named();
+        public static Color Gold => Named(); public static Color Goldenrod => Named(); public static Color Gray => Named();
+        public static Color Green => Named(); public static Color GreenYellow => Named(); public static Color Honeydew => Named();
+        public static Color HotPink => Named(); public static Color IndianRed => Named(); public static Color Indigo => Named();
+        public static Color Ivory => Named(); public static Color Khaki => Named(); public static Color Lavender => Named();
+        public static Color LavenderBlush => Named(); public static Color LawnGreen => Named(); public static Color LemonChiffon => Named();
+        public static Color LightBlue => Named(); public static Color LightCoral => Named(); public static Color LightCyan => Named();
+        public static Color LightGoldenrodYellow => Named(); public static Color LightGray => Named(); public static Color LightGreen => Named();
+        public static Color LightPink => Named(); public static Color LightSalmon => Named(); public static Color LightSeaGreen => Named();
+        public static Color LightSkyBlue => Named(); public static Color LightSlateGray => Named(); public static Color LightSteelBlue => Named();
+        public static Color LightYellow => Named(); public static Color Lime => Named(); public static Color LimeGreen => Named();
+        public static Color Linen => Named(); public static Color Magenta => Named(); public static Color Maroon => Named();
+        public static Color MediumAquamarine => Named(); public static Color MediumBlue => Named(); public static Color MediumOrchid => Named();
+        public static Color MediumPurple => Named(); public static Color MediumSeaGreen => Named(); public static Color MediumSlateBlue => Named();
+        public static Color MediumSpringGreen => Named(); public static Color MediumTurquoise => Named(); public static Color MediumVioletRed => Named();
+        public static Color MidnightBlue => Named(); public static Color MintCream => Named(); public static Color MistyRose => Named();
+        public static Color Moccasin => Named(); public static Color NavajoWhite => Named(); public static Color Navy => Named();
+        public static Color OldLace => Named(); public static Color Olive => Named(); public static Color OliveDrab => Named();
+        public static Color Orange => Named(); public static Color OrangeRed => Named(); public static Color Orchid => Named();
+        public static Color PaleGoldenrod => Named(); public static Color PaleGreen => Named(); public static Color PaleTurquoise => Named();
+        public static Color PaleVioletRed => Named(); public static Color PapayaWhip => Named(); public static Color PeachPuff => Named();
+        public static Color Peru => Named(); public static Color Pink => Named(); public static Color Plum => Named();
+        public static Color PowderBlue => Named(); public static Color Purple => Named(); public static Color Red => Named();
+        public static Color RosyBrown => Named(); public static Color RoyalBlue => Named(); public static Color SaddleBrown => Named();
+        public static Color Salmon => Named(); public static Color SandyBrown => Named(); public static Color SeaGreen => Named();
+        public static Color SeaShell => Named(); public static Color Sienna => Named(); public static Color Silver => Named();
+        public static Color SkyBlue => Named(); public static Color SlateBlue => Named(); public static Color SlateGray => Named();
+        public static Color Snow => Named(); public static Color SpringGreen => Named(); public static Color SteelBlue => Named();
+        public static Color Tan => Named(); public static Color Teal => Named(); public static Color Thistle => Named();
+        public static Color Tomato => Named(); public static Color Transparent => Named(); public static Color Turquoise => Named();
+        public static Color Violet => Named(); public static Color Wheat => Named(); public static Color White => Named();
+        public static Color WhiteSmoke => Named(); public static Color Yellow => Named(); public static Color YellowGreen => Named();
+    }
+}
+
+namespace Windows.UI.Core
+{
+    public enum CoreDispatcherPriority { Idle = -2, Low = -1, Normal = 0, High = 1 }
+
+    public enum CoreWindowActivationState { CodeActivated, Deactivated, PointerActivated }
+
+    public delegate void DispatchedHandler();
+
+    public sealed class WindowSizeChangedEventArgs
+    {
+        internal WindowSizeChangedEventArgs(Windows.Foundation.Size size) { Size = size; }
+        public Windows.Foundation.Size Size { get; private set; }
+        public bool Handled { get; set; }
+    }
+
+    public sealed class WindowActivatedEventArgs
+    {
+        internal WindowActivatedEventArgs(CoreWindowActivationState state) { WindowActivationState = state; }
+        public CoreWindowActivationState WindowActivationState { get; private set; }
+        public bool Handled { get; set; }
+    }
+
+    /// <summary>The window's thread: one thread that runs the dispatched handlers in order.</summary>
+    public sealed class CoreDispatcher
+    {
+        readonly BlockingCollection<Action> _Queue = new BlockingCollection<Action>();
+        readonly Thread _Thread;
+
+        internal CoreDispatcher()
+        {
+            _Thread = new Thread(() => { foreach (var work in _Queue.GetConsumingEnumerable()) work(); });
+            _Thread.IsBackground = true;
+            _Thread.Name = "Window thread";
+            _Thread.Start();
+        }
+
+        public bool HasThreadAccess { get { return Thread.CurrentThread == _Thread; } }
+
+        public Task RunAsync(CoreDispatcherPriority priority, DispatchedHandler agileCallback)
+        {
+            var done = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _Queue.Add(() =>
+            {
+                try { agileCallback(); done.SetResult(null); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
+    }
+
+    public sealed class CoreWindow
+    {
+        static readonly Lazy<CoreWindow> _Current = new Lazy<CoreWindow>(() => new CoreWindow());
+
+        CoreWindow() { Dispatcher = new CoreDispatcher(); }
+
+        public static CoreWindow GetForCurrentThread() { return _Current.Value; }
+
+        public CoreDispatcher Dispatcher { get; private set; }
+    }
+}
+
+namespace Windows.UI.ViewManagement
+{
+    public enum ApplicationViewState { FullScreenLandscape, Filled, Snapped, FullScreenPortrait }
+
+    public sealed class ApplicationView
+    {
+        /// <summary>Follows the window: the stand-in's Window.SimulateResize sets it.</summary>
+        public static ApplicationViewState Value { get; internal set; }
+
+        /// <summary>Leaves the snapped state: the window takes back the full-screen size it had.</summary>
+        public static bool TryUnsnap()
+        {
+            if (Value != ApplicationViewState.Snapped) return false;
+            var window = Windows.UI.Xaml.Window.Current;
+            window.SimulateResize(window.UnsnappedBounds.Width, window.UnsnappedBounds.Height, ApplicationViewState.FullScreenLandscape);
+            return true;
+        }
+    }
+}
