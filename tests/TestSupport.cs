@@ -12,6 +12,9 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
 using Xunit;
 
+// The address cache's expiry test waits in a collection of its own, beside the others, from the start of the run.
+[assembly: CollectionBehavior(MaxParallelThreads = 4)]
+
 namespace Windows8Accelerator.Core.Xaml.Tests
 {
     /// <summary>

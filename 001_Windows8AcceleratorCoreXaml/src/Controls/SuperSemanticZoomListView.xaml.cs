@@ -714,6 +714,8 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         private void ZoomOutList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // A change this control pushed into the list itself is already recorded here.
+            if (_SelfUpdating) { if (GroupSelectionChanged != null) GroupSelectionChanged(sender, e); return; }
             _SelfUpdating = true;
             if (e.AddedItems.Count > 0) SelectedGroup = e.AddedItems[0];
             else SelectedGroup = null;
@@ -735,6 +737,8 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         private void ZoomInList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // A change this control pushed into the list itself is already recorded here.
+            if (_SelfUpdating) { if (ItemSelectionChanged != null) ItemSelectionChanged(sender, e); return; }
             _SelfUpdating = true;
             // SelectedItem becomes the first newly added item. A change that only removes items
             // sets it to null, even if other items are still selected in a multi-select list. For

@@ -41,8 +41,7 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
         }
         private static void AddCommand(SettingsPaneCommandsRequestedEventArgs args, SettingsCommandHelper command)
         {
-            string commandId = string.Format("SettingsContractHelper:{0}", command.Title);
-            if (!args.Request.ApplicationCommands.Any(ac => commandId.Equals(ac.Id)))
+            if (!args.Request.ApplicationCommands.Any(ac => ac.Id is SettingsCommandHelper && ((SettingsCommandHelper)ac.Id).Title == command.Title))
             {
                 // The helper object itself is passed as the command id so that onSettingsCommand
                 // can get its Action back.

@@ -58,11 +58,11 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
 
             if (Canvas != null)
             {
-                // Clearing happens before the empty check, so an empty series leaves a blank
-                // canvas.
+                // Clearing happens before the empty check, so no series, or one without points
+                // (whose Min and Max would throw), leaves a blank canvas.
                 Canvas.Children.Clear();
 
-                if (Series == null || Series.Series == null || Series.Series.Count == 0) return;
+                if (Series == null || Series.Series == null || Series.Series.Count == 0 || Series.Series.Any(s => s.GetCount() == 0)) return;
                 
                 double minX = Series.GetMinX();
                 // Count of X slots, inclusive: X from 3 to 7 gives 5 slots, each 60 wide in 300.

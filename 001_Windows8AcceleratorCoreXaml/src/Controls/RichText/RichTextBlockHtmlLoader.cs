@@ -219,12 +219,12 @@ namespace Windows8Accelerator.Core.Xaml.Controls.RichText
 
 		private static bool StartsLine(HtmlNode node)
 		{
-			return node.PreviousSibling == null ? BreaksLine(node.ParentNode) : BreaksLine(node.PreviousSibling);
+			return node.PreviousSibling == null ? BreaksLine(node.ParentNode) || StartsLine(node.ParentNode) : BreaksLine(node.PreviousSibling);
 		}
 
 		private static bool EndsLine(HtmlNode node)
 		{
-			return node.NextSibling == null ? BreaksLine(node.ParentNode) : BreaksLine(node.NextSibling);
+			return node.NextSibling == null ? BreaksLine(node.ParentNode) || EndsLine(node.ParentNode) : BreaksLine(node.NextSibling);
 		}
 
 		/// <summary>
