@@ -40,10 +40,6 @@ namespace Windows.ApplicationModel
         readonly TaskCompletionSource<object> _Done = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
         int _Pending = 1;
 
-        internal SuspendingOperation(DateTimeOffset deadline) { Deadline = deadline; }
-
-        public DateTimeOffset Deadline { get; private set; }
-
         public SuspendingDeferral GetDeferral()
         {
             Interlocked.Increment(ref _Pending);
@@ -72,8 +68,6 @@ namespace Windows.ApplicationModel.Activation
 {
     public enum ApplicationExecutionState { NotRunning, Running, Suspended, Terminated, ClosedByUser }
 
-    public enum ActivationKind { Launch, Search }
-
     public sealed class SplashScreen
     {
         internal SplashScreen(Rect imageLocation) { ImageLocation = imageLocation; }
@@ -89,7 +83,6 @@ namespace Windows.ApplicationModel.Activation
 
     public interface IActivatedEventArgs
     {
-        ActivationKind Kind { get; }
         ApplicationExecutionState PreviousExecutionState { get; }
         SplashScreen SplashScreen { get; }
     }
@@ -104,8 +97,6 @@ namespace Windows.ApplicationModel.Activation
             SplashScreen = SplashScreen.Centred();
         }
         public string Arguments { get; private set; }
-        public string TileId { get { return "App"; } }
-        public ActivationKind Kind { get { return ActivationKind.Launch; } }
         public ApplicationExecutionState PreviousExecutionState { get; private set; }
         public SplashScreen SplashScreen { get; private set; }
     }
@@ -120,8 +111,6 @@ namespace Windows.ApplicationModel.Activation
             SplashScreen = SplashScreen.Centred();
         }
         public string QueryText { get; private set; }
-        public string Language { get { return "en-US"; } }
-        public ActivationKind Kind { get { return ActivationKind.Search; } }
         public ApplicationExecutionState PreviousExecutionState { get; private set; }
         public SplashScreen SplashScreen { get; private set; }
     }

@@ -32,8 +32,6 @@ namespace Windows.UI.Xaml.Controls
             DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(Control), new PropertyMetadata(null));
         public static readonly DependencyProperty BorderThicknessProperty =
             DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(Control), new PropertyMetadata(new Thickness()));
-        public static readonly DependencyProperty ForegroundProperty =
-            DependencyProperty.Register("Foreground", typeof(Brush), typeof(Control), new PropertyMetadata(null));
         public static readonly DependencyProperty PaddingProperty =
             DependencyProperty.Register("Padding", typeof(Thickness), typeof(Control), new PropertyMetadata(new Thickness()));
         public static readonly DependencyProperty HorizontalContentAlignmentProperty =
@@ -50,8 +48,6 @@ namespace Windows.UI.Xaml.Controls
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush BorderBrush { get { return (Brush)GetValue(BorderBrushProperty); } set { SetValue(BorderBrushProperty, value); } }
         public Thickness BorderThickness { get { return (Thickness)GetValue(BorderThicknessProperty); } set { SetValue(BorderThicknessProperty, value); } }
-        public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
-        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
         public HorizontalAlignment HorizontalContentAlignment { get { return (HorizontalAlignment)GetValue(HorizontalContentAlignmentProperty); } set { SetValue(HorizontalContentAlignmentProperty, value); } }
         public VerticalAlignment VerticalContentAlignment { get { return (VerticalAlignment)GetValue(VerticalContentAlignmentProperty); } set { SetValue(VerticalContentAlignmentProperty, value); } }
 
@@ -221,7 +217,6 @@ namespace Windows.UI.Xaml.Controls
         public event NavigatedEventHandler Navigated;
 
         public bool CanGoBack { get { return _BackStack.Count > 0; } }
-        public int BackStackDepth { get { return _BackStack.Count; } }
         public Type SourcePageType { get { return _Current.HasValue ? _Current.Value.Key : null; } }
 
         public bool Navigate(Type sourcePageType) { return Navigate(sourcePageType, null); }
@@ -311,14 +306,11 @@ namespace Windows.UI.Xaml.Controls
             DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(Border), new PropertyMetadata(null));
         public static readonly DependencyProperty BorderThicknessProperty =
             DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(Border), new PropertyMetadata(new Thickness()));
-        public static readonly DependencyProperty PaddingProperty =
-            DependencyProperty.Register("Padding", typeof(Thickness), typeof(Border), new PropertyMetadata(new Thickness()));
 
         public UIElement Child { get { return (UIElement)GetValue(ChildProperty); } set { SetValue(ChildProperty, value); } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush BorderBrush { get { return (Brush)GetValue(BorderBrushProperty); } set { SetValue(BorderBrushProperty, value); } }
         public Thickness BorderThickness { get { return (Thickness)GetValue(BorderThicknessProperty); } set { SetValue(BorderThicknessProperty, value); } }
-        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
 
         internal override IEnumerable<UIElement> VisualChildren { get { return Child == null ? Enumerable.Empty<UIElement>() : new[] { Child }; } }
 
@@ -360,7 +352,7 @@ namespace Windows.UI.Xaml.Controls
         internal override void OnPropertyChangedInternal(DependencyProperty dp, object oldValue, object newValue)
         {
             base.OnPropertyChangedInternal(dp, oldValue, newValue);
-            if (dp == TextProperty && TextChanged != null) TextChanged(this, new TextChangedEventArgs { OriginalSource = this });
+            if (dp == TextProperty && TextChanged != null) TextChanged(this, new TextChangedEventArgs());
         }
     }
 
@@ -376,13 +368,7 @@ namespace Windows.UI.Xaml.Controls
 
     public sealed class Button : ButtonBase { }
 
-    public sealed class HyperlinkButton : ButtonBase
-    {
-        public static readonly DependencyProperty NavigateUriProperty =
-            DependencyProperty.Register("NavigateUri", typeof(Uri), typeof(HyperlinkButton), new PropertyMetadata(null));
-
-        public Uri NavigateUri { get { return (Uri)GetValue(NavigateUriProperty); } set { SetValue(NavigateUriProperty, value); } }
-    }
+    public sealed class HyperlinkButton : ButtonBase { }
 
     [ContentProperty(Name = "Blocks")]
     public sealed class RichTextBlock : FrameworkElement
@@ -401,7 +387,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
         /// <summary>Stand-in's own: the user clicks the button.</summary>
         public void SimulateClick()
         {
-            if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
+            if (Click != null) Click(this, new RoutedEventArgs());
         }
     }
 
@@ -420,7 +406,6 @@ namespace Windows.UI.Xaml.Controls.Primitives
         public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
         public bool IsLightDismissEnabled { get { return (bool)GetValue(IsLightDismissEnabledProperty); } set { SetValue(IsLightDismissEnabledProperty, value); } }
 
-        public event EventHandler<object> Opened;
         public event EventHandler<object> Closed;
 
         internal override IEnumerable<UIElement> VisualChildren { get { return Child == null ? Enumerable.Empty<UIElement>() : new[] { Child }; } }
@@ -442,8 +427,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
             if (dp == IsOpenProperty)
             {
                 if (Child != null) SetParent(Child, this);
-                if ((bool)newValue) { if (Opened != null) Opened(this, null); }
-                else if (Closed != null) Closed(this, null);
+                if (!(bool)newValue && Closed != null) Closed(this, null);
             }
         }
     }
@@ -512,7 +496,6 @@ namespace Windows.UI.Xaml.Navigation
         public object Parameter { get; private set; }
         public NavigationMode NavigationMode { get; private set; }
         public Type SourcePageType { get; private set; }
-        public Uri Uri { get { return null; } }
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);

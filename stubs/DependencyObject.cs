@@ -58,8 +58,6 @@ namespace Windows.UI.Xaml
             return Register(name, propertyType, ownerType, defaultMetadata);
         }
 
-        public PropertyMetadata GetMetadata(Type forType) { return Metadata; }
-
         static readonly Dictionary<KeyValuePair<Type, string>, DependencyProperty> _Found = new Dictionary<KeyValuePair<Type, string>, DependencyProperty>();
 
         /// <summary>The property registered as <paramref name="name"/> on the type or its bases (the most derived first).</summary>
@@ -106,11 +104,6 @@ namespace Windows.UI.Xaml
         public void SetValue(DependencyProperty dp, object value)
         {
             ChangeLayer(_LocalValues, dp, value);
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            ChangeLayer(_LocalValues, dp, DependencyProperty.UnsetValue);
         }
 
         internal void SetStyleValue(DependencyProperty dp, object value, bool defaultStyle)
@@ -173,8 +166,6 @@ namespace Windows.UI.Xaml
 
 namespace Windows.UI.Xaml.Data
 {
-    public enum BindingMode { OneWay = 1, OneTime = 2, TwoWay = 3 }
-
     public interface IValueConverter
     {
         object Convert(object value, Type targetType, object parameter, string language);
@@ -183,15 +174,12 @@ namespace Windows.UI.Xaml.Data
 
     public class BindingBase : DependencyObject { }
 
+    /// <summary>One way: the target follows the source.</summary>
     public class Binding : BindingBase
     {
-        public Binding() { Mode = BindingMode.OneWay; }
         public object Source { get; set; }
         public PropertyPath Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
-        public string ConverterLanguage { get; set; }
-        public BindingMode Mode { get; set; }
         /// <summary>Set by the XAML reader for {TemplateBinding}: the source is the templated parent.</summary>
         internal bool FromTemplatedParent { get; set; }
     }
@@ -243,7 +231,7 @@ namespace Windows.UI.Xaml.Data
                 value = ReadMember(value, segment);
             }
             if (_Binding.Converter != null)
-                value = _Binding.Converter.Convert(value, TargetProperty.PropertyType, _Binding.ConverterParameter, _Binding.ConverterLanguage);
+                value = _Binding.Converter.Convert(value, TargetProperty.PropertyType, null, null);
             _Target.SetValue(TargetProperty, value);
         }
 

@@ -11,19 +11,11 @@ namespace Windows.Foundation
 {
     public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
 
-    public struct Point
-    {
-        public Point(double x, double y) { X = x; Y = y; }
-        public double X;
-        public double Y;
-    }
-
     public struct Size
     {
         public Size(double width, double height) { Width = width; Height = height; }
         public double Width;
         public double Height;
-        public override string ToString() { return Width + "," + Height; }
     }
 
     public struct Rect
@@ -33,7 +25,6 @@ namespace Windows.Foundation
         public double Y;
         public double Width;
         public double Height;
-        public override string ToString() { return X + "," + Y + "," + Width + "," + Height; }
     }
 }
 
@@ -68,8 +59,6 @@ namespace Windows.UI
         {
             return new Color { A = a, R = r, G = g, B = b };
         }
-
-        public override string ToString() { return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", A, R, G, B); }
     }
 
     /// <summary>The named colours; their values are System.Drawing's known colours.</summary>
@@ -143,14 +132,12 @@ namespace Windows.UI.Core
     {
         internal WindowSizeChangedEventArgs(Windows.Foundation.Size size) { Size = size; }
         public Windows.Foundation.Size Size { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public sealed class WindowActivatedEventArgs
     {
         internal WindowActivatedEventArgs(CoreWindowActivationState state) { WindowActivationState = state; }
         public CoreWindowActivationState WindowActivationState { get; private set; }
-        public bool Handled { get; set; }
     }
 
     /// <summary>The window's thread: one thread that runs the dispatched handlers in order.</summary>

@@ -95,7 +95,7 @@ namespace Windows.UI.Xaml.Controls
         {
             if (IsItemClickEnabled)
             {
-                if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(item) { OriginalSource = this });
+                if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(item));
             }
             else if (SelectionMode == ListViewSelectionMode.Single)
                 SelectedItem = item;
@@ -162,7 +162,6 @@ namespace Windows.UI.Xaml.Controls
     public sealed class SemanticZoomLocation
     {
         public object Item { get; set; }
-        public Rect Bounds { get; set; }
     }
 
     public interface ISemanticZoomInformation
@@ -170,13 +169,7 @@ namespace Windows.UI.Xaml.Controls
         bool IsActiveView { get; set; }
         bool IsZoomedInView { get; set; }
         SemanticZoom SemanticZoomOwner { get; set; }
-        void CompleteViewChange();
-        void CompleteViewChangeFrom(SemanticZoomLocation source, SemanticZoomLocation destination);
-        void CompleteViewChangeTo(SemanticZoomLocation source, SemanticZoomLocation destination);
-        void InitializeViewChange();
         void MakeVisible(SemanticZoomLocation item);
-        void StartViewChangeFrom(SemanticZoomLocation source, SemanticZoomLocation destination);
-        void StartViewChangeTo(SemanticZoomLocation source, SemanticZoomLocation destination);
     }
 
     /// <summary>Owns a zoomed-in and a zoomed-out view and switches which one is active.</summary>
@@ -237,7 +230,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
         internal void RaiseSelectionChanged(IList<object> removed, IList<object> added)
         {
-            if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
+            if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(removed, added));
         }
     }
 }

@@ -59,14 +59,10 @@ namespace Windows.Storage
             return Task.FromResult(new StorageFolder(global::System.IO.Path.GetFullPath(path)));
         }
 
+        /// <summary>With OpenIfExists, the one option the library uses, an existing folder is opened.</summary>
         public Task<StorageFolder> CreateFolderAsync(string desiredName, CreationCollisionOption options)
         {
-            var path = global::System.IO.Path.Combine(Path, desiredName);
-            if (Directory.Exists(path) && options == CreationCollisionOption.FailIfExists)
-                throw new IOException("The folder exists: " + path);
-            if (Directory.Exists(path) && options == CreationCollisionOption.ReplaceExisting)
-                Directory.Delete(path, true);
-            return Task.FromResult(Create(path));
+            return Task.FromResult(Create(global::System.IO.Path.Combine(Path, desiredName)));
         }
 
         public Task<StorageFile> CreateFileAsync(string desiredName) { return CreateFileAsync(desiredName, CreationCollisionOption.FailIfExists); }
@@ -78,9 +74,6 @@ namespace Windows.Storage
             {
                 if (options == CreationCollisionOption.FailIfExists) throw new IOException("The file exists: " + path);
                 if (options == CreationCollisionOption.OpenIfExists) return Task.FromResult(new StorageFile(path));
-                if (options == CreationCollisionOption.GenerateUniqueName)
-                    for (int i = 2; File.Exists(path); i++)
-                        path = global::System.IO.Path.Combine(Path, global::System.IO.Path.GetFileNameWithoutExtension(desiredName) + " (" + i + ")" + global::System.IO.Path.GetExtension(desiredName));
             }
             File.Create(path).Dispose();
             return Task.FromResult(new StorageFile(path));

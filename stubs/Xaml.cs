@@ -36,7 +36,6 @@ namespace Windows.UI.Xaml
         public static bool operator !=(Thickness a, Thickness b) { return !(a == b); }
         public override bool Equals(object obj) { return obj is Thickness && this == (Thickness)obj; }
         public override int GetHashCode() { return Left.GetHashCode() ^ Top.GetHashCode() ^ Right.GetHashCode() ^ Bottom.GetHashCode(); }
-        public override string ToString() { return Left + "," + Top + "," + Right + "," + Bottom; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -46,10 +45,7 @@ namespace Windows.UI.Xaml
         public Type Type { get; set; }
     }
 
-    public class RoutedEventArgs
-    {
-        public object OriginalSource { get; internal set; }
-    }
+    public class RoutedEventArgs { }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
@@ -81,7 +77,7 @@ namespace Windows.UI.Xaml
         /// <summary>Stand-in's own: the user taps this element.</summary>
         public void SimulateTap()
         {
-            if (Tapped != null) Tapped(this, new TappedRoutedEventArgs { OriginalSource = this });
+            if (Tapped != null) Tapped(this, new TappedRoutedEventArgs());
         }
 
         /// <summary>In the window's tree (or in an open popup): templates applied, Loaded raised.</summary>
@@ -165,8 +161,6 @@ namespace Windows.UI.Xaml
             DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), new PropertyMetadata(null));
         public static readonly DependencyProperty NameProperty =
             DependencyProperty.Register("Name", typeof(string), typeof(FrameworkElement), new PropertyMetadata(""));
-        public static readonly DependencyProperty TagProperty =
-            DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), new PropertyMetadata(null));
 
         static FrameworkElement() { DataContextProperty.Inherits = true; }
 
@@ -180,15 +174,7 @@ namespace Windows.UI.Xaml
         public object DataContext { get { return GetValue(DataContextProperty); } set { SetValue(DataContextProperty, value); } }
         public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
         public string Name { get { return (string)GetValue(NameProperty); } set { SetValue(NameProperty, value); } }
-        public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
         public DependencyObject Parent { get { return TreeParent; } }
-
-        ResourceDictionary _Resources;
-        public ResourceDictionary Resources
-        {
-            get { return _Resources ?? (_Resources = new ResourceDictionary()); }
-            set { _Resources = value; }
-        }
 
         public event RoutedEventHandler Loaded;
         public event RoutedEventHandler Unloaded;
@@ -199,8 +185,8 @@ namespace Windows.UI.Xaml
             SetBindingCore(dp, binding, null);
         }
 
-        internal override void OnLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal override void OnUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs { OriginalSource = this }); }
+        internal override void OnLoaded() { if (Loaded != null) Loaded(this, new RoutedEventArgs()); }
+        internal override void OnUnloaded() { if (Unloaded != null) Unloaded(this, new RoutedEventArgs()); }
 
         internal override Size SizeForChildren { get { return new Size(ActualWidth, ActualHeight); } }
 
@@ -246,8 +232,6 @@ namespace Windows.UI.Xaml
 
     public sealed class Setter : SetterBase
     {
-        public Setter() { }
-        public Setter(DependencyProperty targetProperty, object value) { Property = targetProperty; Value = value; }
         public DependencyProperty Property { get; set; }
         public object Value { get; set; }
     }
@@ -303,10 +287,6 @@ namespace Windows.UI.Xaml
             get { object value; return _Items.TryGetValue(key, out value) ? value : null; }
             set { _Items[key] = value; }
         }
-
-        public void Add(object key, object value) { _Items.Add(key, value); }
-        public bool ContainsKey(object key) { return _Items.ContainsKey(key); }
-        public int Count { get { return _Items.Count; } }
     }
 
     /// <summary>Maps the app's URI schemes to files: ms-appx:/// the program's folder, ms-appdata:///local/ the local folder.</summary>
@@ -315,18 +295,9 @@ namespace Windows.UI.Xaml
         internal static string ToPath(Uri uri)
         {
             var relative = Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/');
-            switch (uri.Scheme)
-            {
-                case "ms-appx":
-                    return Path.Combine(AppContext.BaseDirectory, relative);
-                case "ms-appdata":
-                    var parts = relative.Split(new[] { '/' }, 2);
-                    var data = Windows.Storage.ApplicationData.Current;
-                    var folder = parts[0] == "roaming" ? data.RoamingFolder : parts[0] == "temp" ? data.TemporaryFolder : data.LocalFolder;
-                    return Path.Combine(folder.Path, parts.Length > 1 ? parts[1] : "");
-                default:
-                    return uri.LocalPath;
-            }
+            if (uri.Scheme == "ms-appdata" && relative.StartsWith("local/"))
+                return Path.Combine(Windows.Storage.ApplicationData.Current.LocalFolder.Path, relative.Substring("local/".Length));
+            return uri.Scheme == "ms-appx" ? Path.Combine(AppContext.BaseDirectory, relative) : uri.LocalPath;
         }
     }
 
@@ -346,9 +317,6 @@ namespace Windows.UI.Xaml
 
         public Rect Bounds { get; private set; }
         internal Rect UnsnappedBounds { get; private set; }
-        public bool Visible { get; private set; }
-        public CoreWindow CoreWindow { get { return CoreWindow.GetForCurrentThread(); } }
-        public CoreDispatcher Dispatcher { get { return CoreWindow.Dispatcher; } }
 
         public UIElement Content
         {
@@ -367,7 +335,6 @@ namespace Windows.UI.Xaml
 
         public void Activate()
         {
-            Visible = true;
             if (Activated != null) Activated(this, new WindowActivatedEventArgs(CoreWindowActivationState.CodeActivated));
         }
 
@@ -406,7 +373,7 @@ namespace Windows.UI.Xaml
         /// <summary>Stand-in's own: the system suspends the app; completes once every deferral is completed.</summary>
         public Task SimulateSuspendAsync()
         {
-            var operation = new SuspendingOperation(DateTimeOffset.Now.AddSeconds(5));
+            var operation = new SuspendingOperation();
             if (Suspending != null) Suspending(this, new SuspendingEventArgs(operation));
             return operation.Completion;
         }
@@ -415,10 +382,7 @@ namespace Windows.UI.Xaml
 
 namespace Windows.UI.Xaml.Input
 {
-    public sealed class TappedRoutedEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public sealed class TappedRoutedEventArgs : RoutedEventArgs { }
 
     public delegate void TappedEventHandler(object sender, TappedRoutedEventArgs e);
 }
@@ -467,9 +431,7 @@ namespace Windows.UI.Xaml.Media
 
 namespace Windows.UI.Xaml.Media.Imaging
 {
-    public class BitmapSource : ImageSource { }
-
-    public sealed class BitmapImage : BitmapSource
+    public sealed class BitmapImage : ImageSource
     {
         public BitmapImage() { }
         public BitmapImage(Uri uriSource) { UriSource = uriSource; }
