@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Foundation;
@@ -197,12 +199,47 @@ namespace Windows.Data.Html
 {
     public static class HtmlUtilities
     {
-        /// <summary>The text of the HTML, through HtmlAgilityPack.</summary>
+        static readonly HashSet<string> _BlockElements = new HashSet<string>
+        {
+            "address", "article", "aside", "blockquote", "dd", "div", "dl", "dt", "footer", "h1", "h2", "h3", "h4", "h5", "h6",
+            "header", "hr", "li", "ol", "p", "pre", "section", "table", "tr", "ul"
+        };
+
+        /// <summary>The text of the HTML, through HtmlAgilityPack: each block element's text on its own line.</summary>
         public static string ConvertToText(string html)
         {
             var document = new HtmlAgilityPack.HtmlDocument();
             document.LoadHtml(html);
-            return WebUtility.HtmlDecode(document.DocumentNode.InnerText);
+            var text = new StringBuilder();
+            AppendText(document.DocumentNode, text);
+            return text.ToString();
+        }
+
+        static void AppendText(HtmlAgilityPack.HtmlNode node, StringBuilder text)
+        {
+            if (node.NodeType == HtmlAgilityPack.HtmlNodeType.Text)
+            {
+                // Runs of white space count as one space, and none at the start of a line.
+                var value = Regex.Replace(WebUtility.HtmlDecode(node.InnerText), "[ \t\r\n\f]+", " ");
+                text.Append(text.Length == 0 || text[text.Length - 1] == '\n' ? value.TrimStart(' ') : value);
+                return;
+            }
+            if (node.Name == "br")
+            {
+                EndLine(text, true);
+                return;
+            }
+            bool block = _BlockElements.Contains(node.Name);
+            if (block) EndLine(text, false);
+            foreach (var child in node.ChildNodes) AppendText(child, text);
+            if (block) EndLine(text, false);
+        }
+
+        /// <summary>Ends the current line without its trailing space; a block does not end a line that is still empty.</summary>
+        static void EndLine(StringBuilder text, bool evenIfEmpty)
+        {
+            while (text.Length > 0 && text[text.Length - 1] == ' ') text.Length--;
+            if (evenIfEmpty || (text.Length > 0 && text[text.Length - 1] != '\n')) text.Append("\r\n");
         }
     }
 }

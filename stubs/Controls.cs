@@ -129,23 +129,26 @@ namespace Windows.UI.Xaml.Controls
         public static readonly DependencyProperty ContentTemplateProperty =
             DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), new PropertyMetadata(null));
 
+        UIElement _ContentRoot;
+
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
         public DataTemplate ContentTemplate { get { return (DataTemplate)GetValue(ContentTemplateProperty); } set { SetValue(ContentTemplateProperty, value); } }
 
-        /// <summary>Without a template the content itself is the child; with one, a ContentPresenter shows it.</summary>
+        /// <summary>Without a template the content itself is the child, or the content template built over it;
+        /// with one, a ContentPresenter shows it.</summary>
         internal override IEnumerable<UIElement> VisualChildren
         {
-            get { return TemplateRoot != null || !(Content is UIElement) ? base.VisualChildren : new[] { (UIElement)Content }; }
+            get { return TemplateRoot != null || _ContentRoot == null ? base.VisualChildren : new[] { _ContentRoot }; }
         }
 
         internal override void OnPropertyChangedInternal(DependencyProperty dp, object oldValue, object newValue)
         {
             base.OnPropertyChangedInternal(dp, oldValue, newValue);
-            if (dp == ContentProperty)
-            {
+            if (dp != ContentProperty && dp != ContentTemplateProperty) return;
+            if (TemplateRoot == null)
+                _ContentRoot = ContentPresenter.ShowContent(this, _ContentRoot, Content, Template == null ? ContentTemplate : null);
+            else if (dp == ContentProperty)
                 ClearParent(oldValue as UIElement, this);
-                if (TemplateRoot == null) SetParent(newValue as UIElement, this);
-            }
         }
     }
 
@@ -159,19 +162,34 @@ namespace Windows.UI.Xaml.Controls
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
         public DataTemplate ContentTemplate { get { return (DataTemplate)GetValue(ContentTemplateProperty); } set { SetValue(ContentTemplateProperty, value); } }
 
+        UIElement _ContentRoot;
+
         internal override IEnumerable<UIElement> VisualChildren
         {
-            get { return Content is UIElement ? new[] { (UIElement)Content } : Enumerable.Empty<UIElement>(); }
+            get { return _ContentRoot == null ? Enumerable.Empty<UIElement>() : new[] { _ContentRoot }; }
         }
 
         internal override void OnPropertyChangedInternal(DependencyProperty dp, object oldValue, object newValue)
         {
             base.OnPropertyChangedInternal(dp, oldValue, newValue);
-            if (dp == ContentProperty)
+            if (dp == ContentProperty || dp == ContentTemplateProperty)
+                _ContentRoot = ShowContent(this, _ContentRoot, Content, ContentTemplate);
+        }
+
+        /// <summary>The child that shows the content: the content itself when it is an element, else the content
+        /// template built with the content as its DataContext, as the runtime does.</summary>
+        internal static UIElement ShowContent(UIElement owner, UIElement shown, object content, DataTemplate template)
+        {
+            var root = content as UIElement;
+            if (root == null && content != null && template != null)
             {
-                ClearParent(oldValue as UIElement, this);
-                SetParent(newValue as UIElement, this);
+                root = template.LoadContent() as UIElement;
+                var element = root as FrameworkElement;
+                if (element != null) element.DataContext = content;
             }
+            if (root != shown) ClearParent(shown, owner);
+            SetParent(root, owner);
+            return root;
         }
     }
 
@@ -213,6 +231,7 @@ namespace Windows.UI.Xaml.Controls
     {
         readonly Stack<KeyValuePair<Type, object>> _BackStack = new Stack<KeyValuePair<Type, object>>();
         KeyValuePair<Type, object>? _Current;
+        bool _Navigating;
 
         public event NavigatedEventHandler Navigated;
 
@@ -244,14 +263,23 @@ namespace Windows.UI.Xaml.Controls
             catch (Exception) { return null; }
         }
 
+        /// <summary>The new page is the content at once, but loads only after Navigated and OnNavigatedTo, as in the runtime.</summary>
+        internal override bool ChildrenLive { get { return base.ChildrenLive && !_Navigating; } }
+
         void Show(Page page, Type type, object parameter, NavigationMode mode)
         {
             _Current = new KeyValuePair<Type, object>(type, parameter);
             page.Frame = this;
-            Content = page;
-            var args = new NavigationEventArgs(page, parameter, mode, type);
-            if (Navigated != null) Navigated(this, args);
-            page.RaiseNavigatedTo(args);
+            _Navigating = true;
+            try
+            {
+                Content = page;
+                var args = new NavigationEventArgs(page, parameter, mode, type);
+                if (Navigated != null) Navigated(this, args);
+                page.RaiseNavigatedTo(args);
+            }
+            finally { _Navigating = false; }
+            if (Content == page && TemplateRoot == null) SetParent(page, this);
         }
     }
 

@@ -20,11 +20,11 @@ namespace Windows.Foundation
 
     public struct Rect
     {
-        public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
-        public double X;
-        public double Y;
-        public double Width;
-        public double Height;
+        public Rect(double x, double y, double width, double height) : this() { X = x; Y = y; Width = width; Height = height; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
     }
 }
 

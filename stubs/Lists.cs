@@ -330,8 +330,9 @@ namespace Windows.UI.Xaml.Data
 
         IEnumerable<object> ItemsOf(object group)
         {
+            // A group that holds no collection (yet: ItemsPath may come after IsSourceGrouped) has no items.
             var items = _ItemsPath == null ? group : BindingExpression.ReadMember(group, _ItemsPath);
-            return ((IEnumerable)items).Cast<object>();
+            return items is IEnumerable ? ((IEnumerable)items).Cast<object>() : Enumerable.Empty<object>();
         }
 
         void Build()

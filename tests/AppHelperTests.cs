@@ -139,9 +139,12 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             var splash = Assert.IsType<SuperSplashPage>(AppHelper.CurrentPage);
             Assert.Same(splash.ViewModel, loadedWith);
             Assert.Equal(args.SplashScreen.ImageLocation, splash.ViewModel.ImageLocation);
+            var image = Tree.Find<Image>(splash);
+            Assert.Equal(new[] { 373.0, 234, 620, 300 }, new[] { Canvas.GetLeft(image), Canvas.GetTop(image), image.Width, image.Height });
 
             Window.Current.SimulateResize(1024, 768, ApplicationViewState.Filled);
             Assert.Equal(new Rect(202, 234, 620, 300), splash.ViewModel.ImageLocation);
+            Assert.Equal(new[] { 202.0, 234 }, new[] { Canvas.GetLeft(image), Canvas.GetTop(image) });
             RestoreWindow();
 
             loading.SetResult(true);
@@ -162,6 +165,11 @@ namespace Windows8Accelerator.Core.Xaml.Tests
 
             await Launch("y", ApplicationExecutionState.Terminated);
             Assert.IsType<OtherPage>(AppHelper.CurrentPage);
+            Assert.Equal(parameter, Shown.Parameter);
+            Assert.Same(AppHelper.CurrentPage, AppHelperBase.Instance.CurrentPage);
+
+            await App.Running.SimulateSuspendAsync();
+            await Launch("z", ApplicationExecutionState.Terminated);
             Assert.Equal(parameter, Shown.Parameter);
         }
 

@@ -109,6 +109,8 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Assert.Equal("Hello World & co", HtmlHelperBase.Instance.ConvertToText(html));
             Assert.Null(HtmlHelperBase.Instance.ConvertToText(null));
             Assert.Equal("", HtmlHelperBase.Instance.ConvertToText(""));
+            Assert.Equal(new[] { "News", "One day", "Two" },
+                HtmlHelper.ConvertToText("<h1>News</h1>\n<p>One <b>day</b></p><p>Two</p>").Split(new[] { "\r\n" }, StringSplitOptions.None));
         }
 
         [Theory]

@@ -54,6 +54,10 @@ namespace Windows8Accelerator.Core.Xaml.Tests
 
             await Storage.DeleteFilesAsync("a/b/c.txt", StorageLocation.Local);
             Assert.Empty(await Storage.GetFilesAsync("a/b", StorageLocation.Local));
+
+            await Write("root.txt", StorageLocation.Local, data);
+            Assert.Contains("root.txt", (await Storage.GetFilesAsync("", StorageLocation.Local)).Select(f => f.Name));
+            Assert.Contains("root.txt", (await Storage.GetFilesAsync(null, StorageLocation.Local)).Select(f => f.Name));
         }
 
         [Fact]

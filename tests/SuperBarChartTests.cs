@@ -45,6 +45,9 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Assert.Equal(new double[] { 50, 87.5, 125, 162.5, 200 }, bars.Select(c => ((DataPointItem)c.Content).Height));
             Assert.Equal(new double[] { 150, 112.5, 75, 37.5, 0 }, bars.Select(Canvas.GetTop));
             Assert.Equal(new[] { "20", "35", "50", "65", "80" }, bars.Select(c => ((DataPointItem)c.Content).YValue));
+            var bar = Assert.IsType<Grid>(VisualTreeHelper.GetChild(bars[0], 0));
+            Assert.Same(bars[0].Content, bar.DataContext);
+            Assert.Equal(50, bar.ActualHeight);
 
             var xLabels = Of<LabelDataItem>(canvas).Except(yLabels).ToArray();
             Assert.Equal(new[] { "x3", "x4", "x5", "x6", "x7" }, xLabels.Select(c => ((LabelDataItem)c.Content).Label));

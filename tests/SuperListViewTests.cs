@@ -115,13 +115,34 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Assert.IsType<GridView>(SuperLists.Inner(l));
         }
 
-        [Fact]
-        public void GroupedSourceSwapsThePanelTemplates()
+        /// <summary>Makes its grouped view in OnNavigatedTo, the way an app does (CollectionViewSource's properties in XAML order).</summary>
+        public class GroupedPage : Page
         {
-            Window.Current.Content = null;
-            var l = SuperLists.Show(Styled(SuperLists.View(SuperLists.Groups())));
+            public readonly SuperListView List = Styled(null);
+
+            public GroupedPage()
+            {
+                List.FullScreenLandscapeGroupMarginString = "0,0,40,0";
+                Content = List;
+            }
+
+            protected override void OnNavigatedTo(NavigationEventArgs e)
+            {
+                List.ItemsSource = new CollectionViewSource { Source = e.Parameter, IsSourceGrouped = true, ItemsPath = new PropertyPath("Items") }.View;
+            }
+        }
+
+        [Fact]
+        public void GroupedSourceSetOnNavigationSwapsThePanelTemplates()
+        {
+            var frame = new Frame();
+            Window.Current.Content = frame;
+            frame.Navigate(typeof(GroupedPage), new[] { new { Key = "a", Items = new[] { "a1", "a2" } }, new { Key = "b", Items = new[] { "b1" } } });
+            var l = ((GroupedPage)frame.Content).List;
             AssertInnerList(l, l.FullScreenLandscapeViewStyle, l.FullScreenLandscapeItemTemplate, l.FullScreenLandscapeItemContainerStyle,
                 l.FullScreenLandscapeGroupHeaderTemplate, l.FullScreenLandscapeGroupedItemsPanelTemplate, l.FullScreenLandscapeItemsPanelTemplate);
+            Assert.Equal(new Thickness(0, 0, 40, 0), l.ActualGroupMargin);
+            Assert.Equal(new object[] { "a1", "a2", "b1" }, SuperLists.Inner(l).ItemsSource as IEnumerable<object>);
         }
 
         [Fact]

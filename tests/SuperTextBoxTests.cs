@@ -25,6 +25,7 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Window.Current.Content = box;
             var placeholder = Part<TextBlock>(box, "PlaceholderTextBlock");
             Assert.Equal("Search", placeholder.Text);
+            Assert.Equal(Visibility.Visible, placeholder.Visibility);
 
             box.Text = "abc";
             Assert.Equal(Visibility.Collapsed, placeholder.Visibility);

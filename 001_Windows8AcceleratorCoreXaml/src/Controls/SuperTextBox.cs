@@ -80,11 +80,10 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 			DependencyProperty.Register("InvalidBorderBrush", typeof(Brush), typeof(SuperTextBox), new PropertyMetadata(null));
 
 		/// <summary>
-		/// Starts collapsed, so the placeholder stays hidden until the first TextChanged, even
-		/// while the box is empty.
+		/// Starts visible, as a new box is empty; TextChanged keeps it in step with the text.
 		/// </summary>
 		public static readonly DependencyProperty PlaceholderVisibilityProperty =
-			DependencyProperty.Register("PlaceholderVisibility", typeof(Visibility), typeof(SuperTextBox), new PropertyMetadata(Visibility.Collapsed));
+			DependencyProperty.Register("PlaceholderVisibility", typeof(Visibility), typeof(SuperTextBox), new PropertyMetadata(Visibility.Visible));
 
 		#endregion
 

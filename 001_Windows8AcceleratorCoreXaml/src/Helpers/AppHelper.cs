@@ -178,6 +178,7 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
             {
                 // Create a Frame to act as the navigation context and navigate to the first page
                 Window.Current.Content = new Frame();
+                AppHelper.Frame.Navigated += Frame_Navigated;
 
                 //Load the app state if it wasn't already running.
                 if (args.PreviousExecutionState == ApplicationExecutionState.Terminated)
@@ -185,10 +186,6 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
                     await AppHelperBase.Instance.LoadStateAsync();
                 }
             }
-            // This runs on every activation, not only when the Frame is created, so each repeat
-            // activation adds another Navigated handler to the same Frame.
-            AppHelper.Frame.Navigated += Frame_Navigated;            
-
             // Content is non-null when the app was already running, so repeat activations only
             // reactivate the window and never navigate again.
             if (AppHelper.Frame.Content == null)

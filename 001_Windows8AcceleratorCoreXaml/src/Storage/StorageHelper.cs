@@ -50,8 +50,9 @@ namespace Windows8Accelerator.Core.Xaml.Storage
 
         public override async Task<FileInfo[]> GetFilesAsync(string directory, StorageLocation storageLocation)
         {
-            // GetStorageFolder walks only the directory part of a path, hence the trailing slash.
-            StorageFolder folder = await GetStorageFolder(directory + "/", storageLocation);
+            // GetStorageFolder walks only the directory part of a path, hence the trailing slash;
+            // no directory is the location's own folder.
+            StorageFolder folder = await GetStorageFolder(string.IsNullOrEmpty(directory) ? null : directory + "/", storageLocation);
             var files = await folder.GetFilesAsync();
             return files.Select(f => new FileInfo { Path = f.Path, Name = f.Name, DateCreated = f.DateCreated })
                           .ToArray();
