@@ -221,7 +221,7 @@ namespace Windows.Data.Html
             {
                 // Runs of white space count as one space, and none at the start of a line.
                 var value = Regex.Replace(WebUtility.HtmlDecode(node.InnerText), "[ \t\r\n\f]+", " ");
-                text.Append(text.Length == 0 || text[text.Length - 1] == '\n' ? value.TrimStart(' ') : value);
+                text.Append(AtLineStart(text) ? value.TrimStart(' ') : value);
                 return;
             }
             if (node.Name == "br")
@@ -239,7 +239,12 @@ namespace Windows.Data.Html
         static void EndLine(StringBuilder text, bool evenIfEmpty)
         {
             while (text.Length > 0 && text[text.Length - 1] == ' ') text.Length--;
-            if (evenIfEmpty || (text.Length > 0 && text[text.Length - 1] != '\n')) text.Append("\r\n");
+            if (evenIfEmpty || !AtLineStart(text)) text.Append("\r\n");
+        }
+
+        static bool AtLineStart(StringBuilder text)
+        {
+            return text.Length == 0 || text[text.Length - 1] == '\n';
         }
     }
 }
