@@ -328,12 +328,16 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             SettingsContractHelper.AddSettingsCommand("Mine", page, false, () => { });
             SettingsContractHelper.AddSettingsCommand("Shared", page, true, () => { });
             SettingsContractHelper.AddSettingsCommand("Kept", page, false, () => { });
+            SettingsContractHelper.AddSettingsCommand("Pageless", null, true, () => { });
+            Assert.Contains("Pageless", Listed());
             SettingsContractHelper.RemoveSettingsCommand("Mine", page);
             SettingsContractHelper.RemoveSettingsCommand("Shared", page);
+            SettingsContractHelper.RemoveSettingsCommand("Pageless", null);
             var listed = Listed();
             Assert.Contains("Kept", listed);
             Assert.DoesNotContain("Mine", listed);
             Assert.DoesNotContain("Shared", listed);
+            Assert.DoesNotContain("Pageless", listed);
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace Windows8Accelerator.Core.Xaml.Tests
         [Fact]
         public async Task GetPagesFromHtmlAppliesRulesToEveryLinkForm()
         {
-            var html = "<a name=\"x\">no href</a><a href=\"#top\">base with fragment</a><a href=\"Photo.PNG\">upper image</a>" +
+            var html = "<a name=\"x\">no href</a><a href=\"#top\">base with fragment</a><a href=\"Photo.PNG\">upper image</a><a href=\"http://h.test:99999/\">bad</a>" +
                 "<a href=\"http://h.test/dir/c.html\">C</a><a href=\"c.html\">same again</a>";
             var pages = await HtmlHelper.GetPagesFromWebPageAsync(html, Base, false);
             var page = Assert.Single(pages);

@@ -104,6 +104,9 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Assert.Equal(new[] { "html", "added" }, Show(Inner(control).Blocks));
             control.Blocks.Remove(added);
             Assert.Equal(new[] { "html" }, Show(Inner(control).Blocks));
+            control.Blocks.Add(added);
+            control.Blocks.Clear();
+            Assert.Equal(new[] { "html" }, Show(Inner(control).Blocks));
             Window.Current.Content = null;
         }
 
@@ -160,6 +163,7 @@ namespace Windows8Accelerator.Core.Xaml.Tests
         [Fact]
         public void ParagraphHtmlSourceReloadsItsRichTextBlock()
         {
+            Assert.Null(StringToBlocksConverter.GetParagraphHtmlSource(new Paragraph()));
             var rtb = new RichTextBlock();
             var source = new ParagraphHtmlSource { HtmlSource = "<p>early</p>" };
             StringToBlocksConverter.SetParagraphHtmlSource(new Paragraph(), source);

@@ -85,6 +85,25 @@ namespace Windows8Accelerator.Core.Xaml.Tests
             Assert.Empty(canvas.Children);
         }
 
+        [Fact]
+        public void AllZeroSerieDrawsFlatBarsOnTheZeroLine()
+        {
+            var canvas = Show(0, 0);
+            var zero = Of<LabelDataItem>(canvas).Single(c => ((LabelDataItem)c.Content).Label == "0");
+            var bars = Of<DataPointItem>(canvas);
+            Assert.Equal(2, bars.Length);
+            Assert.All(bars, b => Assert.Equal(0, ((DataPointItem)b.Content).Height));
+            Assert.All(bars, b => Assert.Equal(Canvas.GetTop(zero), Canvas.GetTop(b)));
+        }
+
+        [Fact]
+        public void EachChartHasItsOwnSeries()
+        {
+            var first = new SuperBarChart();
+            first.Series.Series.Add(new IntDoubleDataSerie());
+            Assert.Empty(new SuperBarChart().Series.Series);
+        }
+
         static string Describe(DataTemplate template)
         {
             var root = (UIElement)template.LoadContent();

@@ -80,6 +80,7 @@ namespace Windows8Accelerator.Core.Xaml.Tests
                 Window.Current.SimulateDeactivate();
 
             Assert.Equal(new[] { reason }, reasons);
+            Assert.False(popup.IsOpen);
             Assert.Null(popup.Child);
             Assert.Null(VisualTreeHelper.GetParent(flyout.InternalContent));
             Assert.Equal(1366, Canvas.GetLeft(popup));

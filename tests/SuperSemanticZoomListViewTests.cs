@@ -79,6 +79,19 @@ namespace Windows8Accelerator.Core.Xaml.Tests
         }
 
         [Fact]
+        public void FilledGroupMarginStringReachesTheZoomedInList()
+        {
+            Window.Current.Content = null;
+            var zoom = SuperLists.Show(new SuperSemanticZoomListView { ItemsSource = SuperLists.View(SuperLists.Groups()), FilledGroupMarginString = "0,0,20,0" });
+            try
+            {
+                Window.Current.SimulateResize(1024, 768, Windows.UI.ViewManagement.ApplicationViewState.Filled);
+                Assert.Equal(new Thickness(0, 0, 20, 0), SuperLists.Part(zoom, "ZoomInList").ActualGroupMargin);
+            }
+            finally { SuperLists.Unsnap(); }
+        }
+
+        [Fact]
         public void SpanSelectorsReachTheLists()
         {
             Window.Current.Content = null;

@@ -174,19 +174,8 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             this.Popup.IsLightDismissEnabled = true;
             this.Popup.Child = InternalContent;
             this.Popup.Closed += this.PopupClosed;
-            // The handler copies the content's size onto this control when that axis is not
-            // stretched, so the position maths has a real Width or Height instead of NaN, then
-            // re-places the popup.
-            this.InternalContent.SizeChanged += (s, e) =>
-            {
-                if (this.VerticalContentAlignment != VerticalAlignment.Stretch)
-                    this.Height = e.NewSize.Height;
-
-                if (this.HorizontalContentAlignment != HorizontalAlignment.Stretch)
-                    this.Width = e.NewSize.Width;
-
-                this.UpdatePopupPosition();
-            };
+            // Hide takes the handler off again, so each Show has only one.
+            this.InternalContent.SizeChanged += this.InternalContent_SizeChanged;
             this.UpdatePopupPosition();
             this.Popup.IsOpen = true;
 
@@ -197,6 +186,21 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                 Window.Current.Activated += this.OnWindowActivated;
                 this.ListeningToOnWindowActivated = true;
             }
+        }
+
+        /// <summary>
+        /// Copies the content's size onto this control when that axis is not stretched, so the
+        /// position maths has a real Width or Height instead of NaN, then re-places the popup.
+        /// </summary>
+        private void InternalContent_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (this.VerticalContentAlignment != VerticalAlignment.Stretch)
+                this.Height = e.NewSize.Height;
+
+            if (this.HorizontalContentAlignment != HorizontalAlignment.Stretch)
+                this.Width = e.NewSize.Width;
+
+            this.UpdatePopupPosition();
         }
 
         private void UpdatePopupPosition()
@@ -239,7 +243,11 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             // The popup is pushed past the right edge of the window, out of view.
             Canvas.SetLeft(this.Popup, Window.Current.Bounds.Width);
             // Detaching the child lets the same content be given to the next Popup.
+            this.InternalContent.SizeChanged -= this.InternalContent_SizeChanged;
             this.Popup.Child = null;
+            // The popup is closed too, without its Closed handler, so it cannot hide a later one.
+            this.Popup.Closed -= this.PopupClosed;
+            this.Popup.IsOpen = false;
 
             if (this.RemoveFromParentOnHide)
             {

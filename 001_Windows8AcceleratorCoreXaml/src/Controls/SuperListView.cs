@@ -180,7 +180,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenLandscapePanelMarginString
         {
-            get { return FullScreenLandscapePanelMargin.ToString(); }
+            get { return FullScreenLandscapePanelMargin?.ToString(); }
             // Parses through the SuperMargin constructor and writes the dependency property
             // directly.
             set { SetValue(FullScreenLandscapePanelMarginProperty, new SuperMargin(value)); }
@@ -201,7 +201,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenPortraitPanelMarginString
         {
-            get { return FullScreenPortraitPanelMargin.ToString(); }
+            get { return FullScreenPortraitPanelMargin?.ToString(); }
             set { SetValue(FullScreenPortraitPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -220,7 +220,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string SnappedPanelMarginString
         {
-            get { return SnappedPanelMargin.ToString(); }
+            get { return SnappedPanelMargin?.ToString(); }
             set { SetValue(SnappedPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -239,7 +239,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FilledPanelMarginString
         {
-            get { return FilledPanelMargin.ToString(); }
+            get { return FilledPanelMargin?.ToString(); }
             set { SetValue(FilledPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -983,7 +983,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenLandscapeGroupMarginString
         {
-            get { return FullScreenLandscapeGroupMargin.ToString(); }
+            get { return FullScreenLandscapeGroupMargin?.ToString(); }
             // Writes the dependency property directly, skipping the typed setter, so
             // UpdateItemSize does not run until the next size or view-state change.
             set { SetValue(FullScreenLandscapeGroupMarginProperty, new SuperMargin(value)); }
@@ -1078,7 +1078,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string SnappedGroupMarginString
         {
-            get { return SnappedGroupMargin.ToString(); }
+            get { return SnappedGroupMargin?.ToString(); }
             set { SetValue(SnappedGroupMarginProperty, new SuperMargin(value)); }
         }
 
@@ -1118,7 +1118,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenPortraitItemWidthString
         {
-            get { return FullScreenPortraitItemWidth.ToString(); }
+            get { return FullScreenPortraitItemWidth?.ToString(); }
             // Unlike the FullScreenLandscape and Snapped size strings, this writes the typed
             // dependency property directly, so UpdateItemSize does not run. The size catches up on
             // the next size or view-state change.
@@ -1140,7 +1140,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenPortraitItemHeightString
         {
-            get { return FullScreenPortraitItemHeight.ToString(); }
+            get { return FullScreenPortraitItemHeight?.ToString(); }
             set { SetValue(FullScreenPortraitItemHeightProperty, new ItemLength(value)); }
         }
 
@@ -1159,7 +1159,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FullScreenPortraitGroupMarginString
         {
-            get { return FullScreenPortraitGroupMargin.ToString(); }
+            get { return FullScreenPortraitGroupMargin?.ToString(); }
             set { SetValue(FullScreenPortraitGroupMarginProperty, new SuperMargin(value)); }
         }
 
@@ -1194,7 +1194,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FilledItemWidthString
         {
-            get { return FilledItemWidth.ToString(); }
+            get { return FilledItemWidth?.ToString(); }
             // Writes the dependency property directly, so no size update runs here.
             set { SetValue(FilledItemWidthProperty, new ItemLength(value)); }
         }
@@ -1214,7 +1214,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FilledItemHeightString
         {
-            get { return FilledItemHeight.ToString(); }
+            get { return FilledItemHeight?.ToString(); }
             set { SetValue(FilledItemHeightProperty, new ItemLength(value)); }
         }
 
@@ -1233,7 +1233,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string FilledGroupMarginString
         {
-            get { return FilledGroupMargin.ToString(); }
+            get { return FilledGroupMargin?.ToString(); }
             set { SetValue(FilledGroupMarginProperty, new SuperMargin(value)); }
         }
 

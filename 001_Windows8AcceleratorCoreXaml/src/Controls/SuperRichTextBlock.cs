@@ -148,7 +148,8 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
 		/// <summary>
 		/// Mirrors additions and removals from Blocks into the template's RichTextBlock; before the
-		/// template is applied, changes are ignored here and picked up by OnApplyTemplate.
+		/// template is applied, changes are ignored here and picked up by OnApplyTemplate. A Reset
+		/// (Clear) names no old items, so the inner blocks are then rebuilt from the HTML alone.
 		/// </summary>
 		private void Blocks_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
@@ -170,6 +171,12 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 						// removed only if present.
 						if(_RichTextBlock.Blocks.Contains(block)) _RichTextBlock.Blocks.Remove(block);
 					}
+
+				if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+				{
+					_RichTextBlock.Blocks.Clear();
+					LoadHtml(HtmlSource);
+				}
 			}
 		}
 
@@ -283,9 +290,9 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 			{
 				Block block;
 
-				// The first load records the blocks present at that time as the ones to keep;
-				// later loads remove everything else before loading again, so HTML blocks do not
-				// pile up.
+				// The first load records the blocks present at that time; later loads remove
+				// every inner block that is not in Blocks before loading again, so HTML blocks do
+				// not pile up and blocks added to Blocks since are kept.
 				if (_OriginalBlocks == null)
 				{
 					// save the original blocks
@@ -302,7 +309,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 					foreach (Block item in _RichTextBlock.Blocks.ToList())
 					{
 						block = item;
-						if (!_OriginalBlocks.Contains(block))
+						if (!Blocks.Contains(block))
 							_RichTextBlock.Blocks.Remove(block);
 					}
 				}

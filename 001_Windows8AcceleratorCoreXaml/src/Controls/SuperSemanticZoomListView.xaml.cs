@@ -288,7 +288,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             typeof(SuperSemanticZoomListView), new PropertyMetadata(null));
 
         public static readonly DependencyProperty FullScreenPortraitGroupMarginProperty =
-            DependencyProperty.Register("FullScreenPortraitGroupMargin", typeof(ItemLength),
+            DependencyProperty.Register("FullScreenPortraitGroupMargin", typeof(SuperMargin),
             typeof(SuperSemanticZoomListView), new PropertyMetadata(null));
 
         public static readonly DependencyProperty FilledItemWidthProperty =
@@ -300,7 +300,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             typeof(SuperSemanticZoomListView), new PropertyMetadata(null));
 
         public static readonly DependencyProperty FilledGroupMarginProperty =
-            DependencyProperty.Register("FilledGroupMargin", typeof(ItemLength),
+            DependencyProperty.Register("FilledGroupMargin", typeof(SuperMargin),
             typeof(SuperSemanticZoomListView), new PropertyMetadata(null));
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         public string FullScreenLandscapePanelMarginString
         {
-            get { return FullScreenLandscapePanelMargin.ToString(); }
+            get { return FullScreenLandscapePanelMargin?.ToString(); }
             set { SetValue(FullScreenLandscapePanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -443,7 +443,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenPortraitPanelMarginString
         {
-            get { return FullScreenPortraitPanelMargin.ToString(); }
+            get { return FullScreenPortraitPanelMargin?.ToString(); }
             set { SetValue(FullScreenPortraitPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -454,7 +454,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string SnappedPanelMarginString
         {
-            get { return SnappedPanelMargin.ToString(); }
+            get { return SnappedPanelMargin?.ToString(); }
             set { SetValue(SnappedPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -465,7 +465,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FilledPanelMarginString
         {
-            get { return FilledPanelMargin.ToString(); }
+            get { return FilledPanelMargin?.ToString(); }
             set { SetValue(FilledPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -476,7 +476,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenLandscapeZoomedOutPanelMarginString
         {
-            get { return FullScreenLandscapeZoomedOutPanelMargin.ToString(); }
+            get { return FullScreenLandscapeZoomedOutPanelMargin?.ToString(); }
             set { SetValue(FullScreenLandscapeZoomedOutPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -487,7 +487,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenPortraitZoomedOutPanelMarginString
         {
-            get { return FullScreenPortraitZoomedOutPanelMargin.ToString(); }
+            get { return FullScreenPortraitZoomedOutPanelMargin?.ToString(); }
             set { SetValue(FullScreenPortraitZoomedOutPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -498,7 +498,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string SnappedZoomedOutPanelMarginString
         {
-            get { return SnappedZoomedOutPanelMargin.ToString(); }
+            get { return SnappedZoomedOutPanelMargin?.ToString(); }
             set { SetValue(SnappedZoomedOutPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -509,7 +509,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FilledZoomedOutPanelMarginString
         {
-            get { return FilledZoomedOutPanelMargin.ToString(); }
+            get { return FilledZoomedOutPanelMargin?.ToString(); }
             set { SetValue(FilledZoomedOutPanelMarginProperty, new SuperMargin(value)); }
         }
 
@@ -599,7 +599,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                     // except SelectedItem itself.
                     foreach (object o in SelectedItems.Where(o => !ZoomInList.SelectedItems.Contains(o)))
                         ZoomInList.SelectedItems.Add(o);
-                    foreach (object o in ZoomInList.SelectedItems.Where(o => !SelectedItems.Contains(o) && o != SelectedItem))
+                    foreach (object o in ZoomInList.SelectedItems.Where(o => !SelectedItems.Contains(o) && o != SelectedItem).ToList())
                         ZoomInList.SelectedItems.Remove(o);
                 }
                 // Handlers are attached only after the initial selection has been pushed, so that
@@ -616,7 +616,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                     if (SelectedGroup != null && !ZoomOutList.SelectedItems.Contains(SelectedGroup)) ZoomOutList.SelectedItems.Add(SelectedGroup);
                     foreach (object o in SelectedGroups.Where(o => !ZoomOutList.SelectedItems.Contains(o)))
                         ZoomOutList.SelectedItems.Add(o);
-                    foreach (object o in ZoomOutList.SelectedItems.Where(o => !SelectedGroups.Contains(o) && o != SelectedGroup))
+                    foreach (object o in ZoomOutList.SelectedItems.Where(o => !SelectedGroups.Contains(o) && o != SelectedGroup).ToList())
                         ZoomOutList.SelectedItems.Remove(o);
                 }
                 ZoomOutList.SelectionChanged += ZoomOutList_SelectionChanged;
@@ -1005,7 +1005,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenLandscapeGroupMarginString
         {
-            get { return FullScreenLandscapeGroupMargin.ToString(); }
+            get { return FullScreenLandscapeGroupMargin?.ToString(); }
             set { SetValue(FullScreenLandscapeGroupMarginProperty, new SuperMargin(value)); }
         }
 
@@ -1123,7 +1123,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         public string SnappedItemWidthString
         {
-            get { return SnappedItemWidth.ToString(); }
+            get { return SnappedItemWidth?.ToString(); }
             set { SetValue(SnappedItemWidthStringProperty, value); }
         }
         private static void SnappedItemWidthStringPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1133,7 +1133,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public string SnappedItemHeightString
         {
-            get { return SnappedItemHeight.ToString(); }
+            get { return SnappedItemHeight?.ToString(); }
             set { SetValue(SnappedItemHeightStringProperty, value); }
         }
         private static void SnappedItemHeightStringPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1149,7 +1149,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string SnappedGroupMarginString
         {
-            get { return SnappedGroupMargin.ToString(); }
+            get { return SnappedGroupMargin?.ToString(); }
             set { SetValue(SnappedGroupMarginProperty, new SuperMargin(value)); }
         }
 
@@ -1161,7 +1161,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenPortraitItemWidthString
         {
-            get { return FullScreenPortraitItemWidth.ToString(); }
+            get { return FullScreenPortraitItemWidth?.ToString(); }
             set { SetValue(FullScreenPortraitItemWidthProperty, new ItemLength(value)); }
         }
 
@@ -1172,19 +1172,19 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FullScreenPortraitItemHeightString
         {
-            get { return FullScreenPortraitItemHeight.ToString(); }
+            get { return FullScreenPortraitItemHeight?.ToString(); }
             set { SetValue(FullScreenPortraitItemHeightProperty, new ItemLength(value)); }
         }
 
-        public ItemLength FullScreenPortraitGroupMargin
+        public SuperMargin FullScreenPortraitGroupMargin
         {
-            get { return (ItemLength)GetValue(FullScreenPortraitGroupMarginProperty); }
+            get { return (SuperMargin)GetValue(FullScreenPortraitGroupMarginProperty); }
             set { SetValue(FullScreenPortraitGroupMarginProperty, value); }
         }
         public string FullScreenPortraitGroupMarginString
         {
-            get { return FullScreenPortraitGroupMargin.ToString(); }
-            set { SetValue(FullScreenPortraitGroupMarginProperty, new ItemLength(value)); }
+            get { return FullScreenPortraitGroupMargin?.ToString(); }
+            set { SetValue(FullScreenPortraitGroupMarginProperty, new SuperMargin(value)); }
         }
 
 
@@ -1195,7 +1195,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FilledItemWidthString
         {
-            get { return FilledItemWidth.ToString(); }
+            get { return FilledItemWidth?.ToString(); }
             set { SetValue(FilledItemWidthProperty, new ItemLength(value)); }
         }
 
@@ -1207,19 +1207,19 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         }
         public string FilledItemHeightString
         {
-            get { return FilledItemHeight.ToString(); }
+            get { return FilledItemHeight?.ToString(); }
             set { SetValue(FilledItemHeightProperty, new ItemLength(value)); }
         }
 
-        public ItemLength FilledGroupMargin
+        public SuperMargin FilledGroupMargin
         {
-            get { return (ItemLength)GetValue(FilledGroupMarginProperty); }
+            get { return (SuperMargin)GetValue(FilledGroupMarginProperty); }
             set { SetValue(FilledGroupMarginProperty, value); }
         }
         public string FilledGroupMarginString
         {
-            get { return FilledGroupMargin.ToString(); }
-            set { SetValue(FilledGroupMarginProperty, new ItemLength(value)); }
+            get { return FilledGroupMargin?.ToString(); }
+            set { SetValue(FilledGroupMarginProperty, new SuperMargin(value)); }
         }
 
         /// <summary>

@@ -17,8 +17,9 @@ namespace Windows8Accelerator.Core.Xaml.Converters
 			if (value is string)
 				value = ColorHelperEx.StringToColor((string)value);
 
-			// Fallback order: the parameter as a colour string, then as a Color, then black.
-			if (value == null)
+			// Fallback order, for a value that is no Color: the parameter as a colour string, then
+			// as a Color, then black.
+			if (!(value is Color))
 			{
 				if (parameter is string)
 					value = ColorHelperEx.StringToColor((string)parameter);

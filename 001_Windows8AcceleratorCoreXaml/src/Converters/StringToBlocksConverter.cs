@@ -56,11 +56,10 @@ namespace Windows8Accelerator.Core.Xaml.Converters
 		}
 
 		/// <summary>
-		/// The default here is a string, not a ParagraphHtmlSource, so the getter's cast can fail
-		/// on an unset paragraph.
+		/// The default is null, so the getter gives null on an unset paragraph.
 		/// </summary>
 		public static readonly DependencyProperty ParagraphHtmlSourceProperty =
-		  DependencyProperty.Register("ParagraphHtmlSource", typeof(ParagraphHtmlSource), typeof(StringToBlocksConverter), new PropertyMetadata("", ParagraphHtmlSourcePropertyChangedCallback));
+		  DependencyProperty.Register("ParagraphHtmlSource", typeof(ParagraphHtmlSource), typeof(StringToBlocksConverter), new PropertyMetadata(null, ParagraphHtmlSourcePropertyChangedCallback));
 
 		private static void ParagraphHtmlSourcePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{

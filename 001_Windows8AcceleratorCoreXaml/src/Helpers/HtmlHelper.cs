@@ -138,9 +138,10 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
                         if (name.Equals("a")
                             && htmlNode.Attributes.Contains("href"))
                         {
-                            // An unparsable href throws here, outside the try, and ends the whole
-                            // walk.
-                            string pageSource = AdjustUrl(htmlNode.Attributes["href"].Value, baseUri);
+                            // An unparsable href skips this link, as a failure in the try below does.
+                            string pageSource;
+                            try { pageSource = AdjustUrl(htmlNode.Attributes["href"].Value, baseUri); }
+                            catch (UriFormatException) { break; }
                             string pageSource1 = pageSource.ToLower();
                             // Links whose lowercased absolute URL ends in an image extension are
                             // skipped, so "Photo.JPG" and "a.png" never become pages; a query

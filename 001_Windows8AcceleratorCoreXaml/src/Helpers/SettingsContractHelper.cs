@@ -81,8 +81,8 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
             SettingsCommandHelper command;
             InitializeSettingsPane(page);
             // Only the first command with a matching title is removed from each list. A title can
-            // match in both lists.
-            command = SettingsConfigs[page].Commands.FirstOrDefault(c => c.Title.Equals(title));
+            // match in both lists; with no page, only the all-pages list is searched.
+            command = page == null ? null : SettingsConfigs[page].Commands.FirstOrDefault(c => c.Title.Equals(title));
             if (command != null)
                 SettingsConfigs[page].Commands.Remove(command);
             command = AllPagesCommands.FirstOrDefault(c => c.Title.Equals(title));

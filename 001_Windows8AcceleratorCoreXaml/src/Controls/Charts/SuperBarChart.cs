@@ -13,16 +13,17 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
     public class SuperBarChart : Control
     {
         /// <summary>
-        /// This default DataSeries instance is shared by every chart that never sets Series.
+        /// The metadata default is null; the constructor gives each chart its own DataSeries.
         /// </summary>
         public static readonly DependencyProperty SeriesProperty =
-            DependencyProperty.Register("Series", typeof(DataSeries), typeof(SuperBarChart), new PropertyMetadata(new DataSeries(), SeriesPropertyChanged));
+            DependencyProperty.Register("Series", typeof(DataSeries), typeof(SuperBarChart), new PropertyMetadata(null, SeriesPropertyChanged));
 
         private Canvas Canvas;
 
         public SuperBarChart()
         {
             DefaultStyleKey = typeof(SuperBarChart);
+            Series = new DataSeries();
         }
 
         public DataSeries Series
@@ -74,8 +75,9 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
                 // 20 to 80 gives a range of 0 to 80.
                 double minY = Math.Min(0, Series.GetMinY());
                 double maxY = Math.Max(0, Series.GetMaxY());
+                // When every Y is zero the range would be 0, so the axis then runs from 0 to 1.
+                if (maxY == minY) maxY = 1;
                 double dataYHeight = maxY - minY;
-                // When every Y is zero the range is 0 and this scale is infinite.
                 double dataYScale = maxHeight / dataYHeight;
                 double chartHeight = dataYHeight * dataYScale;
 
