@@ -67,9 +67,9 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
                 
                 double minX = Series.GetMinX();
                 // Count of X slots, inclusive: X from 3 to 7 gives 5 slots, each 60 wide in 300.
-                double maxX = Series.GetMaxX() - minX + 1;
-                double dataXWidth = maxWidth / maxX;
-                double chartWidth = maxX * dataXWidth;
+                double xSlotCount = Series.GetMaxX() - minX + 1;
+                double dataXWidth = maxWidth / xSlotCount;
+                double chartWidth = xSlotCount * dataXWidth;
 
                 // The zero line is always kept inside the range, so bars grow from zero. Data from
                 // 20 to 80 gives a range of 0 to 80.
@@ -98,52 +98,52 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
 
                     // Picks the smallest power of ten, starting at 1e-7, that leaves fewer than 10
                     // steps. A range of 80 gives a step of 10.
-                    double minYrange = dataYHeight / 10;
-                    for (double a = 0.0000001; a < 100000000; a *= 10)
+                    double yStep = dataYHeight / 10;
+                    for (double candidateStep = 0.0000001; candidateStep < 100000000; candidateStep *= 10)
                     {
-                        if (dataYHeight / a < 10)
+                        if (dataYHeight / candidateStep < 10)
                         {
-                            minYrange = a;
+                            yStep = candidateStep;
                             break;
                         }
                     }
-                    if (minYrange == 0) minYrange = 1;
+                    if (yStep == 0) yStep = 1;
 
-                    double r = Math.Ceiling(maxY / minYrange);
-                    double b = Math.Floor(minY / minYrange);
+                    double topSteps = Math.Ceiling(maxY / yStep);
+                    double bottomSteps = Math.Floor(minY / yStep);
 
-                    // Insists on at least 5 steps: 0 to 80 with step 10 gives r=8 and b=0, which
-                    // passes.
-                    while (r - b < 5)
+                    // Insists on at least 5 steps: 0 to 80 with step 10 gives topSteps=8 and
+                    // bottomSteps=0, which passes.
+                    while (topSteps - bottomSteps < 5)
                     {
-                        minYrange = minYrange / 10;
-                        r = Math.Ceiling(maxY / minYrange);
-                        b = Math.Floor(minY / minYrange);
+                        yStep = yStep / 10;
+                        topSteps = Math.Ceiling(maxY / yStep);
+                        bottomSteps = Math.Floor(minY / yStep);
                     }
 
-                    // Clamped so that Convert.ToInt32 on b cannot overflow.
-                    r = Math.Min(r, Int32.MaxValue);
-                    b = Math.Max(b, Int32.MinValue);
+                    // Clamped so that Convert.ToInt32 on bottomSteps cannot overflow.
+                    topSteps = Math.Min(topSteps, Int32.MaxValue);
+                    bottomSteps = Math.Max(bottomSteps, Int32.MinValue);
 
-                    // Canvas Y of the zero line: r steps down from the top. With r=8, step 10 and
-                    // scale 2.5, that is 200.
-                    double adjustedC = r * minYrange * dataYScale;
+                    // Canvas Y of the zero line: topSteps steps down from the top. With topSteps=8,
+                    // step 10 and scale 2.5, that is 200.
+                    double zeroLineY = topSteps * yStep * dataYScale;
                     // The height is widened to whole steps, so the axis can reach past the data.
-                    chartHeight = (r - b) * minYrange * dataYScale;
+                    chartHeight = (topSteps - bottomSteps) * yStep * dataYScale;
                     Canvas.Height = chartHeight + xLabelsHeight;
 
-                    // One label per step boundary from b to r inclusive; with b=0 and r=8 that
-                    // gives nine labels.
-                    for (int t = Convert.ToInt32(b); t < r + 1; t++)
+                    // One label per step boundary from bottomSteps to topSteps inclusive; with
+                    // bottomSteps=0 and topSteps=8 that gives nine labels.
+                    for (int stepIndex = Convert.ToInt32(bottomSteps); stepIndex < topSteps + 1; stepIndex++)
                     {
                         LabelDataItem label = new LabelDataItem
                         {
                             Margin = new Thickness(4, 0, 4, 0),
-                            Height = minYrange * dataYScale,
+                            Height = yStep * dataYScale,
                             Width = chartWidth + yLabelsWidth,
                             X = 0,
-                            Y = adjustedC - (t * minYrange * dataYScale),
-                            Label = yValueToString(t * minYrange)
+                            Y = zeroLineY - (stepIndex * yStep * dataYScale),
+                            Label = yValueToString(stepIndex * yStep)
                         };
 
                         var yLabel = new ContentControl
@@ -162,7 +162,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls.Charts
                         double value = serie.GetYAsDouble(i);
                         // Positive bars rise from the zero line, and negative bars start at it and
                         // extend downward.
-                        double top = value >= 0 ? adjustedC - (value * dataYScale) : adjustedC;
+                        double top = value >= 0 ? zeroLineY - (value * dataYScale) : zeroLineY;
 
                         DataPointItem item = new DataPointItem()
                         {
