@@ -72,7 +72,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             var itemHeight = new ItemLength("1/8");
 
             SuperMargin groupMargin = SuperMargin.Zero;
-            SuperMargin listMargin = SuperMargin.Zero;
+            SuperMargin panelMargin = SuperMargin.Zero;
 
             // Each state falls back to the FullScreenLandscape value when its own is null, and
             // margins fall back further to SuperMargin.Zero. For example, in FullScreenPortrait
@@ -85,25 +85,25 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                     itemWidth = FilledItemWidth ?? FullScreenLandscapeItemWidth;
                     itemHeight = FilledItemHeight ?? FullScreenLandscapeItemHeight;
                     groupMargin = (FilledGroupMargin ?? FullScreenLandscapeGroupMargin) ?? groupMargin;
-                    listMargin =(FilledPanelMargin ?? FullScreenLandscapePanelMargin)??listMargin;
+                    panelMargin =(FilledPanelMargin ?? FullScreenLandscapePanelMargin)??panelMargin;
                     break;
                 case ApplicationViewState.FullScreenLandscape:
                     itemWidth = FullScreenLandscapeItemWidth;
                     itemHeight = FullScreenLandscapeItemHeight;
                     groupMargin = FullScreenLandscapeGroupMargin ?? groupMargin;
-                    listMargin =FullScreenLandscapePanelMargin??listMargin;
+                    panelMargin =FullScreenLandscapePanelMargin??panelMargin;
                     break;
                 case ApplicationViewState.FullScreenPortrait:
                     itemWidth = FullScreenPortraitItemWidth ?? FullScreenLandscapeItemWidth;
                     itemHeight = FullScreenPortraitItemHeight ?? FullScreenLandscapeItemHeight;
                     groupMargin = (FullScreenPortraitGroupMargin ?? FullScreenLandscapeGroupMargin) ?? groupMargin;
-                    listMargin = FullScreenPortraitPanelMargin ?? FullScreenLandscapePanelMargin ?? listMargin;
+                    panelMargin = FullScreenPortraitPanelMargin ?? FullScreenLandscapePanelMargin ?? panelMargin;
                     break;
                 case ApplicationViewState.Snapped:
                     itemWidth = SnappedItemWidth ?? FullScreenLandscapeItemWidth;
                     itemHeight = SnappedItemHeight ?? FullScreenLandscapeItemHeight;
                     groupMargin = SnappedGroupMargin ?? FullScreenLandscapeGroupMargin ?? groupMargin;
-                    listMargin = SnappedPanelMargin ?? FullScreenLandscapePanelMargin ?? listMargin;
+                    panelMargin = SnappedPanelMargin ?? FullScreenLandscapePanelMargin ?? panelMargin;
                     break;
                 default:
                     break;
@@ -112,30 +112,30 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             // Margins are resolved against the control's current ActualWidth and ActualHeight, so
             // they must be worked out again on every size change, which SuperListView_SizeChanged
             // does.
-            var visualGroup = (groupMargin.ToThickness(ActualWidth,ActualHeight));
-            Thickness visualList = (listMargin.ToThickness(ActualWidth,ActualHeight));
+            var actualGroupMargin = groupMargin.ToThickness(ActualWidth,ActualHeight);
+            Thickness actualPanelMargin = panelMargin.ToThickness(ActualWidth,ActualHeight);
 
             // The panel margin is taken out of the space items are sized against. For example, an
             // ActualWidth of 1366 with a resolved panel margin of 120 left and 0 right gives a
             // totalWidth of 1246.
-            var totalHeight = ActualHeight-visualList.Bottom-visualList.Top;
-            var totalWidth= ActualWidth -visualList.Left-visualList.Right;
+            var totalHeight = ActualHeight-actualPanelMargin.Bottom-actualPanelMargin.Top;
+            var totalWidth= ActualWidth -actualPanelMargin.Left-actualPanelMargin.Right;
 
-            double actualWidth =0;
-            double actualHeight = 0;
+            double actualItemWidth =0;
+            double actualItemHeight = 0;
             // When the width is FitItems, the height is resolved first and passed into the width
             // calculation. In every other case the width goes first and the height receives it.
             // The first call in each branch always gets 0 for the other dimension, so swapping the
             // branches changes which dimension may depend on the other.
             if (itemWidth.UnitType == ItemLengthUnitTypes.FitItems)
             {
-                actualHeight = itemHeight.ToDouble(totalHeight, actualWidth);
-                actualWidth = itemWidth.ToDouble(totalWidth, actualHeight);
+                actualItemHeight = itemHeight.ToDouble(totalHeight, actualItemWidth);
+                actualItemWidth = itemWidth.ToDouble(totalWidth, actualItemHeight);
             }
             else
             {
-                actualWidth = itemWidth.ToDouble(totalWidth, actualHeight);
-                actualHeight = itemHeight.ToDouble(totalHeight, actualWidth);
+                actualItemWidth = itemWidth.ToDouble(totalWidth, actualItemHeight);
+                actualItemHeight = itemHeight.ToDouble(totalHeight, actualItemWidth);
             }
 
             // The group margin only applies to a grouped ICollectionView. For any other source,
@@ -143,22 +143,22 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             // ActualGroupMargin still get a usable value.
             if (!(ItemsSource is ICollectionView) || ((ICollectionView)ItemsSource).CollectionGroups == null)
             {
-                visualGroup = visualList;
+                actualGroupMargin = actualPanelMargin;
             }
 
             // Each Actual property is written only when the computed value differs. A size pass
             // that lands on the same numbers leaves these properties and their bindings untouched.
-            if (ActualPanelMargin != visualList)
-                ActualPanelMargin = visualList;
+            if (ActualPanelMargin != actualPanelMargin)
+                ActualPanelMargin = actualPanelMargin;
 
-            if (ActualItemWidth != actualWidth)
-                ActualItemWidth = actualWidth;
+            if (ActualItemWidth != actualItemWidth)
+                ActualItemWidth = actualItemWidth;
 
-            if (ActualItemHeight != actualHeight)
-                ActualItemHeight = actualHeight;
+            if (ActualItemHeight != actualItemHeight)
+                ActualItemHeight = actualItemHeight;
 
-            if (ActualGroupMargin != visualGroup)
-                ActualGroupMargin = visualGroup;
+            if (ActualGroupMargin != actualGroupMargin)
+                ActualGroupMargin = actualGroupMargin;
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         public object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             set
             {
                 // The value is stored before the guard. SelectedItem therefore always holds the
@@ -542,7 +542,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         public object ItemsSource
         {
-            get { return (object)GetValue(ItemsSourceProperty); }
+            get { return GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 

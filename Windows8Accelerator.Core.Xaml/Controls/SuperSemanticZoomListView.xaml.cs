@@ -517,7 +517,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             // The value is always stored first, even during a self update, so the dependency
             // property tracks what the list reports. It is pushed into the zoomed-in list only
             // when the change comes from outside. A binding or a direct SetValue call writes the
@@ -545,7 +545,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public object SelectedGroup
         {
-            get { return (object)GetValue(SelectedGroupProperty); }
+            get { return GetValue(SelectedGroupProperty); }
             set
             {
                 SetValue(SelectedGroupProperty, value);
@@ -762,7 +762,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 
         public object ItemsSource
         {
-            get { return (object)GetValue(ItemsSourceProperty); }
+            get { return GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 
@@ -783,7 +783,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             if (e.OldValue is Windows.UI.Xaml.Data.ICollectionView && ((Windows.UI.Xaml.Data.ICollectionView)e.OldValue).CollectionGroups != null)
             {
                 var oldSource = (Windows.UI.Xaml.Data.ICollectionView)e.OldValue;
-                oldSource.VectorChanged -= SuperSemanticZoomListView_VectorChanged;
+                oldSource.VectorChanged -= ItemsSource_VectorChanged;
             }
 
             if (ItemsSource is Windows.UI.Xaml.Data.ICollectionView && ((Windows.UI.Xaml.Data.ICollectionView)ItemsSource).CollectionGroups != null)
@@ -795,7 +795,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                 var newSource = (Windows.UI.Xaml.Data.ICollectionView)ItemsSource;
                 // The view raises VectorChanged when its contents change. Listening to it keeps
                 // GroupSource in step when groups are added or removed after the source was set.
-                newSource.VectorChanged += SuperSemanticZoomListView_VectorChanged;
+                newSource.VectorChanged += ItemsSource_VectorChanged;
             }
             else
             {
@@ -808,7 +808,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// is assigned each time, so the dependency property changes and anything bound to
         /// GroupSource is refreshed.
         /// </summary>
-        void SuperSemanticZoomListView_VectorChanged(Windows.Foundation.Collections.IObservableVector<object> sender, Windows.Foundation.Collections.IVectorChangedEventArgs @event)
+        void ItemsSource_VectorChanged(Windows.Foundation.Collections.IObservableVector<object> sender, Windows.Foundation.Collections.IVectorChangedEventArgs @event)
         {
             GroupSource = ((Windows.UI.Xaml.Data.ICollectionView)ItemsSource).CollectionGroups.Select(g => ((Windows.UI.Xaml.Data.ICollectionViewGroup)g).Group).ToList();
         }
@@ -1228,7 +1228,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         /// </summary>
         public object GroupSource
         {
-            get { return (object)GetValue(GroupSourceProperty); }
+            get { return GetValue(GroupSourceProperty); }
             private set { SetValue(GroupSourceProperty, value); }
         }
 

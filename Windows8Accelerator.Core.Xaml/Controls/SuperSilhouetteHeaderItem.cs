@@ -30,7 +30,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 		/// </summary>
 		public object Content
 		{
-			get { return (object)GetValue(ContentProperty); }
+			get { return GetValue(ContentProperty); }
 			set { SetValue(ContentProperty, value); }
 		}
 
