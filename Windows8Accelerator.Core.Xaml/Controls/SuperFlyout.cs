@@ -77,8 +77,6 @@ namespace Windows8Accelerator.Core.Xaml.Controls
         {
             this.DefaultStyleKey = typeof(SuperFlyout);
 
-            var backgroundBrush = Control.BorderBrushProperty;
-
             // BorderBrush follows Background through the converter, so changing Background also
             // restyles the border.
             var bindingObject = new Binding()
@@ -88,7 +86,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
                 Converter = new BackgroundColorToBorderColorConverter()
             };
 
-            this.SetBinding(backgroundBrush, bindingObject);
+            this.SetBinding(Control.BorderBrushProperty, bindingObject);
         }
 
         public Brush Background
@@ -103,29 +101,29 @@ namespace Windows8Accelerator.Core.Xaml.Controls
             {
                 AddOnClosingDelegate oldHandler;
                 AddOnClosingDelegate newHandler;
-                AddOnClosingDelegate threadSafeHandler = this._OnClosingDelegate;
+                AddOnClosingDelegate currentHandler = this._OnClosingDelegate;
                 // A lock-free swap. If another thread changed the delegate between the read and
                 // the exchange, the loop retries with the new value.
                 do
                 {
-                    oldHandler = threadSafeHandler;
+                    oldHandler = currentHandler;
                     newHandler = (AddOnClosingDelegate)System.Delegate.Combine(oldHandler, value);
-                    threadSafeHandler = System.Threading.Interlocked.CompareExchange(ref this._OnClosingDelegate, newHandler, oldHandler);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref this._OnClosingDelegate, newHandler, oldHandler);
                 }
-                while (threadSafeHandler != oldHandler);
+                while (currentHandler != oldHandler);
             }
             remove
             {
                 AddOnClosingDelegate oldHandler;
                 AddOnClosingDelegate newHandler;
-                AddOnClosingDelegate threadSafeHandler = this._OnClosingDelegate;
+                AddOnClosingDelegate currentHandler = this._OnClosingDelegate;
                 do
                 {
-                    oldHandler = threadSafeHandler;
+                    oldHandler = currentHandler;
                     newHandler = (AddOnClosingDelegate)System.Delegate.Remove(oldHandler, value);
-                    threadSafeHandler = System.Threading.Interlocked.CompareExchange(ref this._OnClosingDelegate, newHandler, oldHandler);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref this._OnClosingDelegate, newHandler, oldHandler);
                 }
-                while (threadSafeHandler != oldHandler);
+                while (currentHandler != oldHandler);
             }
         }
 

@@ -155,18 +155,15 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 		{
 			if (_RichTextBlock != null)
 			{
-				Block block;
 				if (e.NewItems != null)
-					foreach (object item in e.NewItems)
+					foreach (Block block in e.NewItems)
 					{
-						block = (Block)item;
 						_RichTextBlock.Blocks.Add(block);
 					}
 
 				if (e.OldItems != null)
-					foreach (object item in e.OldItems)
+					foreach (Block block in e.OldItems)
 					{
-						block = (Block)item;
 						// A removed block may never have reached the inner control, so it is
 						// removed only if present.
 						if(_RichTextBlock.Blocks.Contains(block)) _RichTextBlock.Blocks.Remove(block);
@@ -288,8 +285,6 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 		{
 			if (_RichTextBlock != null && !string.IsNullOrEmpty(html))
 			{
-				Block block;
-
 				// The first load records the blocks present at that time; later loads remove
 				// every inner block that is not in Blocks before loading again, so HTML blocks do
 				// not pile up and blocks added to Blocks since are kept.
@@ -299,8 +294,7 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 					_OriginalBlocks = new List<Block>();
 					foreach (Block item in Blocks)
 					{
-						block = item;
-						_OriginalBlocks.Add(block);
+						_OriginalBlocks.Add(item);
 					}
 				}
 				else
@@ -308,9 +302,8 @@ namespace Windows8Accelerator.Core.Xaml.Controls
 					// clear just blocks modified by HTML
 					foreach (Block item in _RichTextBlock.Blocks.ToList())
 					{
-						block = item;
-						if (!Blocks.Contains(block))
-							_RichTextBlock.Blocks.Remove(block);
+						if (!Blocks.Contains(item))
+							_RichTextBlock.Blocks.Remove(item);
 					}
 				}
 
