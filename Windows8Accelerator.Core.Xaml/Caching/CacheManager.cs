@@ -22,7 +22,7 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 		}
 
 		private static async void InitializeAsync() {
-			var recentFiles = new TimeSpan(0, 2, 0);
+			var cleanupDelay = new TimeSpan(0, 2, 0);
 
 			var uriCacheFiles = 
 				await StorageHelperBase.Instance.GetFilesAsync(URI_CACHE_FOLDER, StorageLocation.Local);
@@ -34,7 +34,7 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 			}
 
 			// Expired files are deleted only after a two-minute wait, not at startup itself.
-			await Task.Delay(recentFiles);
+			await Task.Delay(cleanupDelay);
 
 			await DeleteOldFiles(URI_CACHE_FOLDER, StorageLocation.Local);
 			await DeleteOldFiles(CACHE_FOLDER, StorageLocation.Local);
@@ -95,14 +95,14 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 			}
 		}
 
-		private static string FixCacheKey(string p) {
-			p = Regex.Replace(p, @"(\\|/|:|\?|\*|""|<|>|\|)", "+");
+		private static string FixCacheKey(string key) {
+			key = Regex.Replace(key, @"(\\|/|:|\?|\*|""|<|>|\|)", "+");
 
-			p =
-				p.Substring(Math.Max(p.Length - 100, 0))
-				+ p.Aggregate(0, (hash, c) => unchecked(hash * 31 + c)).ToString();
+			key =
+				key.Substring(Math.Max(key.Length - 100, 0))
+				+ key.Aggregate(0, (hash, c) => unchecked(hash * 31 + c)).ToString();
 
-			return p;
+			return key;
 		}
 
 		private static async Task RetrieveUriAsync(Uri uri, string cacheKey) {
@@ -118,13 +118,13 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 			MemoryUriCache[cacheKey] = null;
 		}
 
-		public static async Task<CachedObject<T>> UpdateAsync<T>(string cacheKey, Func<Task<T>> retriveFunction) where T: class {
+		public static async Task<CachedObject<T>> UpdateAsync<T>(string cacheKey, Func<Task<T>> retrieveFunction) where T: class {
 			CachedObject<T> result = null;
 
 			try {
 				cacheKey = FixCacheKey(cacheKey);
 
-				var retrievedObject = await retriveFunction();
+				var retrievedObject = await retrieveFunction();
 
 				if(retrievedObject != null) {
 					var cachedObject = 
@@ -159,12 +159,12 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 			return result;
 		}
 
-		public static GetAndRetrieveResult<T> GetAndRetrieveAsync<T>(string cacheKey, Func<Task<T>> retriveFunction, TimeSpan? maxAge = null) where T: class {
+		public static GetAndRetrieveResult<T> GetAndRetrieveAsync<T>(string cacheKey, Func<Task<T>> retrieveFunction, TimeSpan? maxAge = null) where T: class {
 			// Both tasks start together, so the cached value can be shown before the retrieved
 			// one.
 			var result = new GetAndRetrieveResult<T>() {
 				CachedObjectTask = GetAsync<T>(cacheKey),
-				RetrievedObjectTask = GetOrRetrieveAsync(cacheKey, retriveFunction, maxAge)
+				RetrievedObjectTask = GetOrRetrieveAsync(cacheKey, retrieveFunction, maxAge)
 			};
 
 			return result;
@@ -224,7 +224,7 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 			}
 		}
 
-		public static async Task<CachedObject<T>> GetOrRetrieveAsync<T>(string cacheKey, Func<Task<T>> retriveFunction, TimeSpan? maxAge = null) where T: class {
+		public static async Task<CachedObject<T>> GetOrRetrieveAsync<T>(string cacheKey, Func<Task<T>> retrieveFunction, TimeSpan? maxAge = null) where T: class {
 			CachedObject<T> result;
 
 			try {
@@ -237,7 +237,7 @@ namespace Windows8Accelerator.Core.Xaml.Caching
 					&& (!maxAge.HasValue || (DateTime.Now - cached.CacheDate < maxAge));
 
 				if (!isValid) {
-					cached = await UpdateAsync(cacheKey, retriveFunction);
+					cached = await UpdateAsync(cacheKey, retrieveFunction);
 				}
 
 				result = cached;

@@ -12,8 +12,7 @@ namespace Windows8Accelerator.Core.Xaml.Converters
 
 		public object Convert(object value, Type targetType, object parameter, string language)
 		{
-			// A string is turned into a colour first; if that gives null, the fallback below is
-			// used.
+			// A string is turned into a colour first, so it never reaches the fallback below.
 			if (value is string)
 				value = ColorHelperEx.StringToColor((string)value);
 
@@ -24,7 +23,7 @@ namespace Windows8Accelerator.Core.Xaml.Converters
 				if (parameter is string)
 					value = ColorHelperEx.StringToColor((string)parameter);
 				else if (parameter is Color)
-					value = (Color)parameter;
+					value = parameter;
 				else
 					value = Colors.Black;
 			}

@@ -16,18 +16,18 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
             {
                 // A 9-character "#AARRGGBB" puts alpha at index 1; any other length shifts every
                 // offset down by 2, so "#RRGGBB" reads red at 1, green at 3 and blue at 5.
-                var argb0 = color.Length == 9 ? 1 : -1;
-                var argb1 = argb0 + 2;
-                var argb2 = argb1 + 2;
-                var argb3 = argb2 + 2;
+                var alphaIndex = color.Length == 9 ? 1 : -1;
+                var redIndex = alphaIndex + 2;
+                var greenIndex = redIndex + 2;
+                var blueIndex = greenIndex + 2;
 
                 // Without an alpha part the color is fully opaque.
                 byte a = 0xff;
-                if (argb0 > 0)
-                    a = byte.Parse(color.Substring(argb0, 2), NumberStyles.HexNumber);
-                byte r = byte.Parse(color.Substring(argb1, 2), NumberStyles.HexNumber);
-                byte g = byte.Parse(color.Substring(argb2, 2), NumberStyles.HexNumber);
-                byte b = byte.Parse(color.Substring(argb3, 2), NumberStyles.HexNumber);
+                if (alphaIndex > 0)
+                    a = byte.Parse(color.Substring(alphaIndex, 2), NumberStyles.HexNumber);
+                byte r = byte.Parse(color.Substring(redIndex, 2), NumberStyles.HexNumber);
+                byte g = byte.Parse(color.Substring(greenIndex, 2), NumberStyles.HexNumber);
+                byte b = byte.Parse(color.Substring(blueIndex, 2), NumberStyles.HexNumber);
                 return Color.FromArgb(a, r, g, b);
             }
             else

@@ -142,11 +142,11 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
                             string pageSource;
                             try { pageSource = AdjustUrl(htmlNode.Attributes["href"].Value, baseUri); }
                             catch (UriFormatException) { break; }
-                            string pageSource1 = pageSource.ToLower();
+                            string lowerPageSource = pageSource.ToLower();
                             // Links whose lowercased absolute URL ends in an image extension are
                             // skipped, so "Photo.JPG" and "a.png" never become pages; a query
                             // string after the extension defeats this check.
-                            if (ExcludePageExtension.Any(i => pageSource1.EndsWith(i)))
+                            if (ExcludePageExtension.Any(i => lowerPageSource.EndsWith(i)))
                                 break;
                             if(!externalPages)
                                 if(!new Uri(pageSource).Host.Equals(baseUri.Host))
@@ -209,7 +209,7 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
                     // Starts from the existing title so a page without a title element keeps its
                     // link text.
                     string title = htmlPage.Title;
-                    VisitGetHtmlTitleAsync(browserPage.DocumentNode, ref title);
+                    VisitGetHtmlTitle(browserPage.DocumentNode, ref title);
                     htmlPage.Title = WebUtility.HtmlDecode(title);
                 }
                 catch
@@ -236,7 +236,7 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
         /// <summary>
         /// Every title element is visited and the last one found wins.
         /// </summary>
-        static private void VisitGetHtmlTitleAsync(HtmlNode htmlNode, ref string title)
+        static private void VisitGetHtmlTitle(HtmlNode htmlNode, ref string title)
         {
             switch (htmlNode.NodeType)
             {
@@ -251,7 +251,7 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
                         else
                             foreach (HtmlNode node in htmlNode.ChildNodes)
                             {
-                                VisitGetHtmlTitleAsync(node, ref title);
+                                VisitGetHtmlTitle(node, ref title);
                             }
                     }
                     break;
@@ -272,12 +272,12 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
             return result;
         }
 
-        public static string ConvertToText(string p)
+        public static string ConvertToText(string html)
         {
             // Null and empty input are returned as given rather than passed to the converter.
-            if (string.IsNullOrEmpty(p))
-                return p;
-            return Windows.Data.Html.HtmlUtilities.ConvertToText(p).Trim();
+            if (string.IsNullOrEmpty(html))
+                return html;
+            return Windows.Data.Html.HtmlUtilities.ConvertToText(html).Trim();
         }
     }
 }

@@ -23,15 +23,12 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
 
         public static string AdjustUrl(string url, Uri baseUri)
         {
-            Uri uri = null;
             if (Uri.IsWellFormedUriString(url, UriKind.Absolute))
             {
                 return url;
             }
 
-            uri = new Uri(baseUri, url);
-
-            return uri.OriginalString;
+            return new Uri(baseUri, url).OriginalString;
         }
 
         public abstract string ConvertToText(string html);

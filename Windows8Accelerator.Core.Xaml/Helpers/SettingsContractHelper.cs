@@ -51,8 +51,8 @@ namespace Windows8Accelerator.Core.Xaml.Helpers
         }
         private static void onSettingsCommand(Windows.UI.Popups.IUICommand command)
         {
-            var theCommand = command.Id as SettingsCommandHelper;
-            theCommand.Action();
+            var commandHelper = command.Id as SettingsCommandHelper;
+            commandHelper.Action();
         }
         public static void AddSettingsLink(string title, Page page, bool registerInAllPages, Uri uri)
         {
